@@ -4,6 +4,7 @@ using System;
 using GestionArchivePop;
 using commun;
 using configuration;
+using QUATEVIAZipLib64 = QUATEVIA.API.PP.Commun.Utils.CalnoNor;
 
 namespace exportation
 {

@@ -1,0 +1,17 @@
+// Stand-in (remplaçant) de System.Data.OleDb.OleDbType (fournisseur Microsoft Jet 4.0) : ce n'est
+// pas le produit réel. Types des paramètres que le programme déclare ; les valeurs reprennent les
+// codes OLE DB.
+namespace System.Data.OleDb
+{
+	public enum OleDbType
+	{
+		Integer = 3,
+		Double = 5,
+		Decimal = 14,
+		BigInt = 20,
+		Char = 129,
+		WChar = 130,
+		VarChar = 200,
+		VarWChar = 202
+	}
+}

@@ -1,0 +1,16 @@
+// Stand-in (remplaçant) de csUnit : ce n'est pas le produit csUnit, seulement de quoi compiler et
+// exécuter les tests du projet (partie 001) sous Mono.
+// Marque une méthode de test publique, sans paramètre.
+
+using System;
+
+namespace csUnit
+{
+	[AttributeUsage(AttributeTargets.Method, AllowMultiple = false, Inherited = true)]
+	public class TestAttribute : Attribute
+	{
+		public TestAttribute()
+		{
+		}
+	}
+}

@@ -1,0 +1,53 @@
+/*
+ * Stand-in (remplaçant) de merge2b.dll (étape 4 du couplage : liste des factures en erreur).
+ * Ce n'est pas la DLL d'origine. Elle recopie ligne à ligne drep/lsterrfact.txt (factures
+ * sans séjour, écrit par merge.dll) dans drep/lstfact.sor, puis ajoute une ligne vide finale
+ * (EtapTrait.CompListFact s'arrête à la première ligne blanche).
+ * Les noms reçus (ficin, ficout) sont utilisés ; vides, ces noms par défaut.
+ * Retour : 0 correct, 1 lecture impossible, 2 écriture impossible.
+ */
+#include "commun.h"
+
+EXPORTE int merge2b(const char* sDrep, const char* sFicEnt, const char* sFicSor)
+{
+	FILE* ficEnt;
+	FILE* ficSor;
+	TLigne OLigne = { NULL, 0, 0 };
+	int iRet = 0;
+
+	if (sFicEnt == NULL || *sFicEnt == '\0')
+	{
+		sFicEnt = "lsterrfact.txt";
+	}
+	if (sFicSor == NULL || *sFicSor == '\0')
+	{
+		sFicSor = "lstfact.sor";
+	}
+	ficEnt = OuvreDans(sDrep, sFicEnt, "rb");
+	if (ficEnt == NULL)
+	{
+		return 1;
+	}
+	ficSor = OuvreDans(sDrep, sFicSor, "wb");
+	if (ficSor == NULL)
+	{
+		fclose(ficEnt);
+		return 2;
+	}
+	while (LitLigne(ficEnt, &OLigne))
+	{
+		fprintf(ficSor, "%s\r\n", OLigne.sTexte);
+	}
+	fputs("\r\n", ficSor);
+	if (ferror(ficEnt))
+	{
+		iRet = 1;
+	}
+	if (ferror(ficSor) || fclose(ficSor) != 0)
+	{
+		iRet = 2;
+	}
+	fclose(ficEnt);
+	LibereLigne(&OLigne);
+	return iRet;
+}
