@@ -292,3 +292,44 @@ void LibereTable(TTable* pTable)
 	free(pTable->tVal);
 	InitTable(pTable);
 }
+
+/* Recopie ligne à ligne sDossier/sFicEnt dans sDossier/sFicSor (CR ôtés, fins de ligne CRLF),
+   suivie d'une ligne vide si bLigneVide. Retour : 0 correct, 1 lecture impossible, 2 écriture impossible */
+int CopieLignes(const char* sDossier, const char* sFicEnt, const char* sFicSor, int bLigneVide)
+{
+	FILE* ficEnt;
+	FILE* ficSor;
+	TLigne OLigne = { NULL, 0, 0 };
+	int iRet = 0;
+
+	ficEnt = OuvreDans(sDossier, sFicEnt, "rb");
+	if (ficEnt == NULL)
+	{
+		return 1;
+	}
+	ficSor = OuvreDans(sDossier, sFicSor, "wb");
+	if (ficSor == NULL)
+	{
+		fclose(ficEnt);
+		return 2;
+	}
+	while (LitLigne(ficEnt, &OLigne))
+	{
+		fprintf(ficSor, "%s\r\n", OLigne.sTexte);
+	}
+	if (bLigneVide)
+	{
+		fputs("\r\n", ficSor);
+	}
+	if (ferror(ficEnt))
+	{
+		iRet = 1;
+	}
+	if (ferror(ficSor) || fclose(ficSor) != 0)
+	{
+		iRet = 2;
+	}
+	fclose(ficEnt);
+	LibereLigne(&OLigne);
+	return iRet;
+}

@@ -44,6 +44,7 @@ int EstBlanche(const char* sTexte);
 char* CheminUnix(const char* sChemin);
 char* CheminDans(const char* sDossier, const char* sFic);
 FILE* OuvreDans(const char* sDossier, const char* sFic, const char* sMode);
+int CopieLignes(const char* sDossier, const char* sFicEnt, const char* sFicSor, int bLigneVide);
 void ExtraitChamp(const char* sLigne, size_t lDeb, size_t lLg, char* sRes);
 void Rogne(char* sTexte);
 void InitTable(TTable* pTable);

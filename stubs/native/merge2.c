@@ -9,11 +9,6 @@
 
 EXPORTE int merge2(const char* sDrep, const char* sFicRsfaTemp, const char* sFicRsfa)
 {
-	FILE* ficEnt;
-	FILE* ficSor;
-	TLigne OLigne = { NULL, 0, 0 };
-	int iRet = 0;
-
 	if (sFicRsfaTemp == NULL || *sFicRsfaTemp == '\0')
 	{
 		sFicRsfaTemp = "rsfa.$$$";
@@ -22,30 +17,5 @@ EXPORTE int merge2(const char* sDrep, const char* sFicRsfaTemp, const char* sFic
 	{
 		sFicRsfa = "rsfa.sor";
 	}
-	ficEnt = OuvreDans(sDrep, sFicRsfaTemp, "rb");
-	if (ficEnt == NULL)
-	{
-		return 1;
-	}
-	ficSor = OuvreDans(sDrep, sFicRsfa, "wb");
-	if (ficSor == NULL)
-	{
-		fclose(ficEnt);
-		return 2;
-	}
-	while (LitLigne(ficEnt, &OLigne))
-	{
-		fprintf(ficSor, "%s\r\n", OLigne.sTexte);
-	}
-	if (ferror(ficEnt))
-	{
-		iRet = 1;
-	}
-	if (ferror(ficSor) || fclose(ficSor) != 0)
-	{
-		iRet = 2;
-	}
-	fclose(ficEnt);
-	LibereLigne(&OLigne);
-	return iRet;
+	return CopieLignes(sDrep, sFicRsfaTemp, sFicRsfa, 0);
 }

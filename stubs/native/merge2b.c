@@ -10,11 +10,6 @@
 
 EXPORTE int merge2b(const char* sDrep, const char* sFicEnt, const char* sFicSor)
 {
-	FILE* ficEnt;
-	FILE* ficSor;
-	TLigne OLigne = { NULL, 0, 0 };
-	int iRet = 0;
-
 	if (sFicEnt == NULL || *sFicEnt == '\0')
 	{
 		sFicEnt = "lsterrfact.txt";
@@ -23,31 +18,5 @@ EXPORTE int merge2b(const char* sDrep, const char* sFicEnt, const char* sFicSor)
 	{
 		sFicSor = "lstfact.sor";
 	}
-	ficEnt = OuvreDans(sDrep, sFicEnt, "rb");
-	if (ficEnt == NULL)
-	{
-		return 1;
-	}
-	ficSor = OuvreDans(sDrep, sFicSor, "wb");
-	if (ficSor == NULL)
-	{
-		fclose(ficEnt);
-		return 2;
-	}
-	while (LitLigne(ficEnt, &OLigne))
-	{
-		fprintf(ficSor, "%s\r\n", OLigne.sTexte);
-	}
-	fputs("\r\n", ficSor);
-	if (ferror(ficEnt))
-	{
-		iRet = 1;
-	}
-	if (ferror(ficSor) || fclose(ficSor) != 0)
-	{
-		iRet = 2;
-	}
-	fclose(ficEnt);
-	LibereLigne(&OLigne);
-	return iRet;
+	return CopieLignes(sDrep, sFicEnt, sFicSor, 1);
 }
