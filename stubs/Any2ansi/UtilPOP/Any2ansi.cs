@@ -14,6 +14,7 @@
 using System;
 using System.IO;
 using System.Text;
+using Remplacants;
 
 namespace UtilPOP
 {
@@ -40,9 +41,9 @@ namespace UtilPOP
 		public void any2ansi(string sFicEntree, string sFicSortie, string sFicDefauts, bool bEcrase,
 			int iLgMin, int iLgMax, ref long lNbTotLignes, ref long lNbLignesEcrites, ref long lNbDefauts)
 		{
-			string sEntree = sCheminLocal(sFicEntree);
-			string sSortie = sCheminLocal(sFicSortie);
-			string sDefauts = sCheminLocal(sFicDefauts);
+			string sEntree = CheminWindows.Local(sFicEntree);
+			string sSortie = CheminWindows.Local(sFicSortie);
+			string sDefauts = CheminWindows.Local(sFicDefauts);
 			string sLigne;
 			StringBuilder sbLigne = new StringBuilder(4400);
 			long lNoLigne = 0;
@@ -157,16 +158,6 @@ namespace UtilPOP
 				fsEntree.Close();
 			}
 			return bNonAscii ? (Encoding)new UTF8Encoding(false) : Encoding.Default;
-		}
-
-		// Chemin Windows absolu ("/.../install\wks\temp\x.txt") rendu utilisable sous Unix
-		private static string sCheminLocal(string sChemin)
-		{
-			if (Path.DirectorySeparatorChar == '/' && sChemin.StartsWith("/"))
-			{
-				return sChemin.Replace('\\', '/');
-			}
-			return sChemin;
 		}
 	}
 }

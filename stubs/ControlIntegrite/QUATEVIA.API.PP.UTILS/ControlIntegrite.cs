@@ -10,6 +10,7 @@ using System;
 using System.IO;
 using System.Security.Cryptography;
 using System.Text;
+using Remplacants;
 
 namespace QUATEVIA.API.PP.UTILS
 {
@@ -23,7 +24,7 @@ namespace QUATEVIA.API.PP.UTILS
 		/// </summary>
 		public static string CalculHashFile(string sFichier)
 		{
-			string sChemin = Normalise(sFichier);
+			string sChemin = CheminWindows.Local(sFichier);
 			if (sChemin == null || !File.Exists(sChemin))
 				throw new FileNotFoundException("Fichier à signer introuvable : " + sFichier, sFichier);
 
@@ -45,8 +46,8 @@ namespace QUATEVIA.API.PP.UTILS
 		/// </summary>
 		public static bool VerifieIntegrite(string sFichier, string sManifeste)
 		{
-			string sCheminFic = Normalise(sFichier);
-			string sCheminManif = Normalise(sManifeste);
+			string sCheminFic = CheminWindows.Local(sFichier);
+			string sCheminManif = CheminWindows.Local(sManifeste);
 			if (sCheminFic == null || sCheminManif == null || !File.Exists(sCheminFic) || !File.Exists(sCheminManif))
 				return false;
 
@@ -77,7 +78,7 @@ namespace QUATEVIA.API.PP.UTILS
 			{
 				foreach (string sFichier in sFichiers)
 				{
-					string sChemin = Normalise(sFichier);
+					string sChemin = CheminWindows.Local(sFichier);
 					if (sChemin == null || sChemin == string.Empty || !File.Exists(sChemin))
 						continue;
 					FileStream fsFic = new FileStream(sChemin, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
@@ -103,18 +104,6 @@ namespace QUATEVIA.API.PP.UTILS
 			foreach (byte bOctet in bOctets)
 				sbHexa.Append(bOctet.ToString("X2"));
 			return sbHexa.ToString();
-		}
-
-		// Chemin absolu écrit avec des '\' : séparateurs '/' sous Linux
-		private static string Normalise(string sChemin)
-		{
-			if (sChemin != null && Path.DirectorySeparatorChar == '/' && sChemin.IndexOf('\\') >= 0)
-			{
-				string sSlash = sChemin.Replace('\\', '/');
-				if (sSlash.StartsWith("/"))
-					return sSlash;
-			}
-			return sChemin;
 		}
 	}
 }

@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using System.Xml;
+using Remplacants;
 
 namespace QUATEVIA.API.PP.MCO.AGRAF
 {
@@ -67,9 +68,9 @@ namespace QUATEVIA.API.PP.MCO.AGRAF
 		/**********************************************************************/
 		public void VerifierRSF()
 		{
-			if (sFileToControl == null || !File.Exists(Chemin(sFileToControl)))
+			if (sFileToControl == null || !File.Exists(CheminWindows.Local(sFileToControl)))
 				throw new Exception("Fichier de factures à contrôler introuvable : " + sFileToControl);
-			string sDirSortie = Chemin(sOutputDir);
+			string sDirSortie = CheminWindows.Local(sOutputDir);
 			if (!Directory.Exists(sDirSortie))
 				Directory.CreateDirectory(sDirSortie);
 
@@ -81,11 +82,11 @@ namespace QUATEVIA.API.PP.MCO.AGRAF
 			long lNbLus = 0, lNbAcceptes = 0, lNbRejetes = 0, lNbVides = 0;
 			bool bEnTete = false;
 
-			StreamReader srFic = new StreamReader(Chemin(sFileToControl), Encoding.Default);
+			StreamReader srFic = new StreamReader(CheminWindows.Local(sFileToControl), Encoding.Default);
 			StreamWriter swRes = null;
 			try
 			{
-				swRes = new StreamWriter(Chemin(sResultFile), false, Encoding.Default);
+				swRes = new StreamWriter(CheminWindows.Local(sResultFile), false, Encoding.Default);
 				string sLigne;
 				long lNumLigne = 0;
 				while ((sLigne = srFic.ReadLine()) != null)
@@ -182,7 +183,7 @@ namespace QUATEVIA.API.PP.MCO.AGRAF
 		// Longueur d'un enregistrement du type : fin du dernier champ du format, -1 sans format
 		private int LitLongueurFormat(char cType)
 		{
-			string sFicFmt = Chemin(sFormatDescDir) + Path.DirectorySeparatorChar + "rsf_" + Char.ToLower(cType) + ".fmt";
+			string sFicFmt = CheminWindows.Local(sFormatDescDir) + Path.DirectorySeparatorChar + "rsf_" + Char.ToLower(cType) + ".fmt";
 			if (!File.Exists(sFicFmt))
 				return -1;
 			int iLongueur = 0;
@@ -232,12 +233,6 @@ namespace QUATEVIA.API.PP.MCO.AGRAF
 		private static string Nettoie(string sTexte)
 		{
 			return sTexte.Replace("&", "et").Replace("<", "(");
-		}
-
-		// Chemins donnés par le programme avec des '\' : ramenés au séparateur du système
-		private static string Chemin(string sChemin)
-		{
-			return sChemin.Replace('\\', Path.DirectorySeparatorChar);
 		}
 	}
 }

@@ -10,6 +10,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
+using Remplacants;
 
 namespace QUATEVIA.API.PP.MCO.AGRAF
 {
@@ -92,7 +93,7 @@ namespace QUATEVIA.API.PP.MCO.AGRAF
 			string sFicRsfa = FichierExistant(sRSFA_FileName, "des RSFA");
 			if (sLogDirectory == null || sLogDirectory.Trim().Length == 0)
 				throw new Exception("Dossier des comptes rendus de la valorisation non renseigné");
-			string sDirLog = Chemin(sLogDirectory);
+			string sDirLog = CheminWindows.Local(sLogDirectory);
 			if (!Directory.Exists(sDirLog))
 				Directory.CreateDirectory(sDirLog);
 
@@ -239,7 +240,7 @@ namespace QUATEVIA.API.PP.MCO.AGRAF
 		{
 			if (sFic == null || sFic.Trim().Length == 0)
 				throw new Exception("Nom du fichier " + sLibelle + " non renseigné");
-			string sChemin = Chemin(sFic);
+			string sChemin = CheminWindows.Local(sFic);
 			if (!File.Exists(sChemin))
 				throw new Exception("Fichier " + sLibelle + " introuvable : " + sFic);
 			return sChemin;
@@ -269,12 +270,6 @@ namespace QUATEVIA.API.PP.MCO.AGRAF
 		private static string Euros(long lCentimes)
 		{
 			return (lCentimes / 100).ToString() + "," + (lCentimes % 100).ToString("00");
-		}
-
-		// Chemins donnés par le programme avec des '\' : ramenés au séparateur du système
-		private static string Chemin(string sChemin)
-		{
-			return sChemin.Replace('\\', Path.DirectorySeparatorChar);
 		}
 	}
 }

@@ -12,6 +12,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Text;
+using Remplacants;
 
 namespace GENRSA1
 {
@@ -29,7 +30,7 @@ namespace GENRSA1
 			StreamReader srRss = null;
 			try
 			{
-				srRss = new StreamReader(Chemin(sFicRss), Encoding.Default);
+				srRss = new StreamReader(CheminWindows.Local(sFicRss), Encoding.Default);
 			}
 			catch
 			{
@@ -38,12 +39,12 @@ namespace GENRSA1
 			}
 			try
 			{
-				if (sFicUm == null || !File.Exists(Chemin(sFicUm)))
+				if (sFicUm == null || !File.Exists(CheminWindows.Local(sFicUm)))
 				{
 					EcritLogErreur(sFicLog, "Fichier des unités médicales absent : " + sFicUm);
 					return 2;
 				}
-				int iNbUm = CompteLignes(Chemin(sFicUm));
+				int iNbUm = CompteLignes(CheminWindows.Local(sFicUm));
 				return Traite(srRss, sFicRss, sFicRsa, sFicDiff, sFicLog, sFicTra, sVersion, iNbUm);
 			}
 			finally
@@ -57,9 +58,9 @@ namespace GENRSA1
 		/**********************************************************************/
 		private static int Traite(StreamReader srRss, string sFicRss, string sFicRsa, string sFicDiff, string sFicLog, string sFicTra, string sVersion, int iNbUm)
 		{
-			StreamWriter swRsa = new StreamWriter(Chemin(sFicRsa), false, Encoding.Default);
-			StreamWriter swTra = new StreamWriter(Chemin(sFicTra), false, Encoding.Default);
-			StreamWriter swDiff = new StreamWriter(Chemin(sFicDiff), false, Encoding.Default);
+			StreamWriter swRsa = new StreamWriter(CheminWindows.Local(sFicRsa), false, Encoding.Default);
+			StreamWriter swTra = new StreamWriter(CheminWindows.Local(sFicTra), false, Encoding.Default);
+			StreamWriter swDiff = new StreamWriter(CheminWindows.Local(sFicDiff), false, Encoding.Default);
 			long lNbLignes = 0, lNbRum = 0, lNbSej = 0, lNbDiff = 0, lNbIgnorees = 0, lNbDatesErr = 0;
 			bool bEnTete = false;
 			try
@@ -105,7 +106,7 @@ namespace GENRSA1
 				swDiff.Close();
 			}
 
-			StreamWriter swLog = new StreamWriter(Chemin(sFicLog), false, Encoding.Default);
+			StreamWriter swLog = new StreamWriter(CheminWindows.Local(sFicLog), false, Encoding.Default);
 			try
 			{
 				swLog.WriteLine(Nettoie("Compte rendu du groupage (remplaçant de GENRSA, version " + sVersion + ")"));
@@ -229,7 +230,7 @@ namespace GENRSA1
 		{
 			try
 			{
-				StreamWriter swLog = new StreamWriter(Chemin(sFicLog), false, Encoding.Default);
+				StreamWriter swLog = new StreamWriter(CheminWindows.Local(sFicLog), false, Encoding.Default);
 				swLog.WriteLine("Compte rendu du groupage (remplaçant de GENRSA)");
 				swLog.WriteLine(Nettoie(sMessage));
 				swLog.Close();
@@ -246,12 +247,6 @@ namespace GENRSA1
 			if (sTexte == null)
 				return string.Empty;
 			return sTexte.Replace("&", "et").Replace("<", "(");
-		}
-
-		// Chemins donnés par le programme avec des '\' : ramenés au séparateur du système
-		private static string Chemin(string sChemin)
-		{
-			return sChemin.Replace('\\', Path.DirectorySeparatorChar);
 		}
 	}
 }

@@ -12,6 +12,7 @@ using System.IO;
 using System.Text;
 using System.Xml;
 using ICSharpCode.SharpZipLib.Zip;
+using Remplacants;
 
 namespace GestionArchivePop
 {
@@ -175,7 +176,7 @@ namespace GestionArchivePop
 		/// </summary>
 		public void ajoutFichier(string sFichier)
 		{
-			string sChemin = Normalise(sFichier);
+			string sChemin = CheminWindows.Local(sFichier);
 			if (sChemin == null || sChemin == string.Empty || !File.Exists(sChemin))
 				throw new FileNotFoundException("Fichier à archiver introuvable : " + sFichier, sFichier);
 			sChemin = Path.GetFullPath(sChemin);
@@ -195,7 +196,7 @@ namespace GestionArchivePop
 		{
 			if (sArchiveFilePath == null || sArchiveFilePath == string.Empty)
 				throw new ArgumentException("Chemin de l'archive (ArchiveFilePath) non renseigné.");
-			string sArchive = Path.GetFullPath(Normalise(sArchiveFilePath));
+			string sArchive = Path.GetFullPath(CheminWindows.Local(sArchiveFilePath));
 			string sNomDonnees = (sDatafileName == null || sDatafileName == string.Empty) ? NOM_DONNEES_DEFAUT : sDatafileName;
 			string sTempDonnees = Path.GetTempFileName();
 			try
@@ -302,18 +303,6 @@ namespace GestionArchivePop
 				fsSource.Close();
 			}
 			zosSortie.CloseEntry();
-		}
-
-		// Chemin absolu écrit avec des '\' : séparateurs '/' sous Linux
-		private static string Normalise(string sChemin)
-		{
-			if (sChemin != null && Path.DirectorySeparatorChar == '/' && sChemin.IndexOf('\\') >= 0)
-			{
-				string sSlash = sChemin.Replace('\\', '/');
-				if (sSlash.StartsWith("/"))
-					return sSlash;
-			}
-			return sChemin;
 		}
 	}
 }

@@ -16,6 +16,7 @@ using System.Text.RegularExpressions;
 using ICSharpCode.SharpZipLib.Checksums;
 using ICSharpCode.SharpZipLib.Zip;
 using ComponentAce.Compression.Archiver;
+using Remplacants;
 
 namespace ComponentAce.Compression.ZipForge
 {
@@ -596,34 +597,22 @@ namespace ComponentAce.Compression.ZipForge
 		{
 			if (sFileName == null || sFileName == string.Empty)
 				throw new ArgumentException("Nom de l'archive (FileName) non renseigné.");
-			return Path.GetFullPath(Normalise(sFileName));
+			return Path.GetFullPath(CheminWindows.Local(sFileName));
 		}
 
 		private string DossierBase()
 		{
 			if (sBaseDir == null || sBaseDir == string.Empty)
 				return Directory.GetCurrentDirectory();
-			return Path.GetFullPath(Normalise(sBaseDir));
+			return Path.GetFullPath(CheminWindows.Local(sBaseDir));
 		}
 
 		private string CheminAbsolu(string sChemin)
 		{
-			string sResultat = Normalise(sChemin);
+			string sResultat = CheminWindows.Local(sChemin);
 			if (!Path.IsPathRooted(sResultat))
-				sResultat = Normalise(Path.Combine(DossierBase(), sResultat));
+				sResultat = CheminWindows.Local(Path.Combine(DossierBase(), sResultat));
 			return Path.GetFullPath(sResultat);
-		}
-
-		// Chemin absolu écrit avec des '\' : séparateurs '/' sous Linux
-		private static string Normalise(string sChemin)
-		{
-			if (sChemin != null && Path.DirectorySeparatorChar == '/' && sChemin.IndexOf('\\') >= 0)
-			{
-				string sSlash = sChemin.Replace('\\', '/');
-				if (sSlash.StartsWith("/"))
-					return sSlash;
-			}
-			return sChemin;
 		}
 	}
 }

@@ -16,6 +16,7 @@ using System.Collections;
 using System.IO;
 using System.Text;
 using System.Xml;
+using Remplacants;
 
 namespace any2cvs
 {
@@ -38,13 +39,13 @@ namespace any2cvs
 			ArrayList tLibelles = new ArrayList();
 			ArrayList tPos = new ArrayList();
 			ArrayList tLong = new ArrayList();
-			LitFormat(sCheminLocal(sFicFmt), tLibelles, tPos, tLong);
-			string sRep = sCheminLocal(sDossier).TrimEnd('\\', '/');
+			LitFormat(CheminWindows.Local(sFicFmt), tLibelles, tPos, tLong);
+			string sRep = CheminWindows.Local(sDossier).TrimEnd('\\', '/');
 			string sFicSortie = sRep + Path.DirectorySeparatorChar + sNomFicSortie;
 			string sLigne;
 			StringBuilder sbLigneSortie = new StringBuilder();
 
-			StreamReader srEntree = new StreamReader(sCheminLocal(sFicEntree), Encoding.Default);
+			StreamReader srEntree = new StreamReader(CheminWindows.Local(sFicEntree), Encoding.Default);
 			StreamWriter swSortie = null;
 			try
 			{
@@ -188,16 +189,6 @@ namespace any2cvs
 			{
 				swSchema.Close();
 			}
-		}
-
-		// Chemin Windows absolu ("/.../install\sys\fmt") rendu utilisable sous Unix
-		private static string sCheminLocal(string sChemin)
-		{
-			if (Path.DirectorySeparatorChar == '/' && sChemin.StartsWith("/"))
-			{
-				return sChemin.Replace('\\', '/');
-			}
-			return sChemin;
 		}
 	}
 }
