@@ -38,6 +38,13 @@ namespace tests
 			OApp.Show(OFr);
 			csUnit.Assert.Equals("AGRAF " + OCnf.RenvoiVersionLogiciel(), ((Label)Prive.Champ(OApp, "lblProduct")).Text, "nom et version");
 			csUnit.Assert.Equals(System.Configuration.ConfigurationSettings.AppSettings["mail_support"], ((LinkLabel)Prive.Champ(OApp, "lkSupport")).Text, "adresse du support");
+			using (Ouvreurs OOuv = new Ouvreurs())
+			{
+				LinkLabel lkDemo = (LinkLabel)Prive.Champ(OApp, "lkDemo");
+				Prive.Appelle(OApp, "lkDemo_LinkClicked", lkDemo, new LinkLabelLinkClickedEventArgs(lkDemo.Links[lkDemo.Links.Count - 1]));
+				csUnit.Assert.Equals(System.Configuration.ConfigurationSettings.AppSettings["adresse_info"], OOuv.Recu("xdg-open"), "adresse donnée à l'ouvreur");
+				csUnit.Assert.True(OApp.Visible, "A propos reste ouverte");
+			}
 			OApp.Close();
 			using (Repondeur ORep = new Repondeur())
 			{

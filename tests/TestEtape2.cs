@@ -82,7 +82,10 @@ namespace tests
 				csUnit.Assert.True(sRapport.IndexOf(sSection) > 0, sSection);
 			}
 			using (Repondeur ORepVisu = new Repondeur())
+			using (Ouvreurs OOuv = new Ouvreurs())
 			{
+				Prive.Clic(OFr, "mnCRGenrsap_Click");
+				csUnit.Assert.Equals(new Ini.IniFile(OCnf.sFicIni).IniReadValue("AGRAF", "LogGeneral"), OOuv.Recu("Iexplore.exe"), "chemin du rapport général entier");
 				Prive.Clic(OFr, "mnErrCouplage_Click");
 				Prive.Clic(OFr, "mniValo_Click");
 				csUnit.Assert.Equals(0, ORepVisu.Messages.Count, "les rapports existent");

@@ -119,7 +119,7 @@ namespace Utilite
                 // started through the shell's file association.
                 if (sVarFic.EndsWith("xml"))
                 {
-                    Process.Start("Iexplore.exe", sVarFic);
+                    Process.Start("Iexplore.exe", "\"" + sVarFic + "\"");
                 }
                 else
                 {
