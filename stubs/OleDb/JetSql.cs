@@ -5,7 +5,7 @@
 // Règles de traduction (hors littéraux entre quotes et hors noms entre crochets) :
 //   "texte" -> 'texte'             @nom ou ? -> @p0, @p1... (liaison par position, comme Jet)
 //   MID( -> substr(                a / b -> a *1.0/ b (division réelle)
-//   chaîne + chaîne, & -> ||       DELETE * FROM t, DELETE c1,c2 FROM t -> DELETE FROM t
+//   chaîne + chaîne -> ||          DELETE * FROM t, DELETE c1,c2 FROM t -> DELETE FROM t
 //   CREATE INDEX ID2 ON t(c) -> CREATE INDEX [ID2_t] ON t(c) (noms d'index propres à chaque table)
 //   CREATE TABLE : COUNTER -> INTEGER PRIMARY KEY AUTOINCREMENT, colonnes texte COLLATE NOCASE
 //   (Jet compare sans casse), DECIMAL(p,s) -> déclencheurs qui arrondissent à s décimales la
@@ -27,9 +27,8 @@ namespace System.Data.OleDb
 		private static bool bFonctionsEnregistrees = false;
 		private static readonly object OVerrou = new object();
 
-		// Fonctions dont le résultat est une chaîne : un + à côté d'elles est une concaténation
-		private static readonly string[] tsFonctionsTexte = new string[] { "SUBSTR", "MID", "TRIM", "LTRIM",
-			"RTRIM", "LEFT", "RIGHT", "UCASE", "LCASE", "UPPER", "LOWER", "FORMAT", "STR", "CHR", "REPLACE" };
+		// Fonctions texte du SQL envoyé (MID est déjà devenu substr) : un + à côté d'elles est une concaténation
+		private static readonly string[] tsFonctionsTexte = new string[] { "SUBSTR", "TRIM" };
 
 		#region OUVERTURE DE LA BASE
 		/// <summary>
@@ -170,10 +169,6 @@ namespace System.Data.OleDb
 					// Jet divise toujours en réel, SQLite divise deux entiers en entier
 					lstJetons[i] = "*1.0/";
 				}
-				else if (sJeton == "&")
-				{
-					lstJetons[i] = "||";
-				}
 			}
 			for (int i = 0; i < lstJetons.Count; i++)
 			{
@@ -192,10 +187,6 @@ namespace System.Data.OleDb
 			}
 			else if (EstMot(Texte(lstJetons, iPremier), "CREATE"))
 			{
-				if (EstMot(Texte(lstJetons, iSecond), "UNIQUE"))
-				{
-					iSecond = Suivant(lstJetons, iSecond);
-				}
 				if (EstMot(Texte(lstJetons, iSecond), "INDEX"))
 				{
 					RenommerIndex(lstJetons, iSecond);
@@ -294,7 +285,7 @@ namespace System.Data.OleDb
 						break;
 					}
 					string sType = lstJetons[iType].ToUpperInvariant();
-					if (sType == "COUNTER" || sType == "AUTOINCREMENT")
+					if (sType == "COUNTER")
 					{
 						lstJetons[iType] = "INTEGER PRIMARY KEY AUTOINCREMENT";
 						int iPrimary = Suivant(lstJetons, iType);
@@ -304,12 +295,11 @@ namespace System.Data.OleDb
 							lstJetons.RemoveRange(iPrimary, iKey - iPrimary + 1);
 						}
 					}
-					else if (sType == "TEXT" || sType == "CHAR" || sType == "VARCHAR" || sType == "MEMO" ||
-						sType == "CHARACTER" || sType == "STRING" || sType == "LONGTEXT")
+					else if (sType == "TEXT")
 					{
 						lstJetons.Insert(FinType(lstJetons, iType) + 1, " COLLATE NOCASE");
 					}
-					else if (sType == "DECIMAL" || sType == "NUMERIC" || sType == "DEC")
+					else if (sType == "DECIMAL")
 					{
 						lstDecimales.Add(sColonne);
 						lstDecimales.Add(EchelleDecimal(lstJetons, iType).ToString());

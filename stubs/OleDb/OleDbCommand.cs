@@ -30,7 +30,6 @@ namespace System.Data.OleDb
 
 		public string CommandText
 		{
-			get { return sTexte; }
 			set { sTexte = value; }
 		}
 

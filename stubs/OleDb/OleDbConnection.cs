@@ -16,11 +16,6 @@ namespace System.Data.OleDb
 			this.sConnexion = sConnexion;
 		}
 
-		public string ConnectionString
-		{
-			get { return sConnexion; }
-		}
-
 		public ConnectionState State
 		{
 			get { return (OConnSqlite == null) ? ConnectionState.Closed : ConnectionState.Open; }

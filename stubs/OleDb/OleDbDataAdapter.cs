@@ -26,27 +26,18 @@ namespace System.Data.OleDb
 			OSelect = new OleDbCommand(sSelect, OConnexion);
 		}
 
-		public OleDbCommand SelectCommand
-		{
-			get { return OSelect; }
-			set { OSelect = value; }
-		}
-
 		public OleDbCommand InsertCommand
 		{
-			get { return OInsert; }
 			set { OInsert = value; }
 		}
 
 		public OleDbCommand UpdateCommand
 		{
-			get { return OUpdate; }
 			set { OUpdate = value; }
 		}
 
 		public OleDbCommand DeleteCommand
 		{
-			get { return ODelete; }
 			set { ODelete = value; }
 		}
 
@@ -64,7 +55,7 @@ namespace System.Data.OleDb
 		{
 			if (OSelect == null || OSelect.Connection == null)
 			{
-				throw new InvalidOperationException("SelectCommand et sa connexion doivent être renseignés.");
+				throw new InvalidOperationException("La requête de sélection et sa connexion doivent être renseignées.");
 			}
 			bool bOuverte = OuvrirSiFermee(OSelect.Connection);
 			try

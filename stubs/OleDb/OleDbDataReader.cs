@@ -6,7 +6,7 @@ using Mono.Data.Sqlite;
 
 namespace System.Data.OleDb
 {
-	public sealed class OleDbDataReader : IDisposable
+	public sealed class OleDbDataReader
 	{
 		private SqliteCommand OCommande;
 		private SqliteDataReader OLecteur;
@@ -35,11 +35,6 @@ namespace System.Data.OleDb
 				OLecteur = null;
 				OCommande.Dispose();
 			}
-		}
-
-		public void Dispose()
-		{
-			Close();
 		}
 	}
 }

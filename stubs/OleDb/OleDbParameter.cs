@@ -7,33 +7,16 @@ namespace System.Data.OleDb
 {
 	public sealed class OleDbParameter
 	{
-		private string sNom;
 		private OleDbType OType;
 		private int iTaille;
 		private string sColonneSource;
 		private object OValeur = null;
 
-		public OleDbParameter(string sNom, OleDbType OType, int iTaille, string sColonneSource)
+		public OleDbParameter(OleDbType OType, int iTaille, string sColonneSource)
 		{
-			this.sNom = sNom;
 			this.OType = OType;
 			this.iTaille = iTaille;
 			this.sColonneSource = (sColonneSource == null) ? "" : sColonneSource;
-		}
-
-		public string ParameterName
-		{
-			get { return sNom; }
-		}
-
-		public OleDbType OleDbType
-		{
-			get { return OType; }
-		}
-
-		public int Size
-		{
-			get { return iTaille; }
 		}
 
 		public string SourceColumn
@@ -43,7 +26,6 @@ namespace System.Data.OleDb
 
 		public object Value
 		{
-			get { return OValeur; }
 			set { OValeur = value; }
 		}
 
@@ -56,22 +38,12 @@ namespace System.Data.OleDb
 			{
 				return DBNull.Value;
 			}
-			switch (OType)
+			if (OType == OleDbType.BigInt)
 			{
-				case OleDbType.BigInt:
-				case OleDbType.Integer:
-					return Convert.ToInt64(OValeur);
-				case OleDbType.Double:
-					return Convert.ToDouble(OValeur);
-				case OleDbType.Char:
-				case OleDbType.WChar:
-				case OleDbType.VarChar:
-				case OleDbType.VarWChar:
-					string sValeur = Convert.ToString(OValeur);
-					return (iTaille > 0 && sValeur.Length > iTaille) ? sValeur.Substring(0, iTaille) : sValeur;
-				default:
-					return OValeur;
+				return Convert.ToInt64(OValeur);
 			}
+			string sValeur = Convert.ToString(OValeur);
+			return (sValeur.Length > iTaille) ? sValeur.Substring(0, iTaille) : sValeur;
 		}
 	}
 }

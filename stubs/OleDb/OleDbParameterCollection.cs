@@ -11,7 +11,7 @@ namespace System.Data.OleDb
 
 		public OleDbParameter Add(string sNom, OleDbType OType, int iTaille, string sColonneSource)
 		{
-			OleDbParameter OParam = new OleDbParameter(sNom, OType, iTaille, sColonneSource);
+			OleDbParameter OParam = new OleDbParameter(OType, iTaille, sColonneSource);
 			lstParametres.Add(OParam);
 			return OParam;
 		}

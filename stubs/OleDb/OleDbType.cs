@@ -5,13 +5,7 @@ namespace System.Data.OleDb
 {
 	public enum OleDbType
 	{
-		Integer = 3,
-		Double = 5,
-		Decimal = 14,
 		BigInt = 20,
-		Char = 129,
-		WChar = 130,
-		VarChar = 200,
-		VarWChar = 202
+		Char = 129
 	}
 }

@@ -26,12 +26,6 @@ namespace csUnit
 			}
 		}
 
-		// Vérifie l'égalité de deux valeurs (masque object.Equals(object, object))
-		public static new void Equals(object oAttendu, object oObtenu)
-		{
-			Equals(oAttendu, oObtenu, null);
-		}
-
 		// Vérifie l'égalité de deux valeurs ; deux null sont égaux
 		public static void Equals(object oAttendu, object oObtenu, string sMessage)
 		{
@@ -47,15 +41,6 @@ namespace csUnit
 			if (!bEgal)
 			{
 				Echec(sMessage, "attendu <" + Texte(oAttendu) + ">, obtenu <" + Texte(oObtenu) + ">");
-			}
-		}
-
-		// Vérifie qu'une référence n'est pas nulle
-		public static void NotNull(object oObjet, string sMessage)
-		{
-			if (oObjet == null)
-			{
-				Echec(sMessage, "attendu : non null");
 			}
 		}
 

@@ -5,7 +5,7 @@
  *   GetPrivateProfileString : lit une clé (section et clé sans casse, espaces rognés,
  *     valeur par défaut si fichier/section/clé absents, valeur coupée à size-1 octets) ;
  *   WritePrivateProfileString : crée le fichier, la section ou la clé, remplace la valeur,
- *     garde les autres lignes ; val NULL supprime la clé, key NULL supprime la section.
+ *     garde les autres lignes.
  * Mono (Linux) passe les chaînes LPStr en UTF-8 : section, clé et valeur sont converties
  * en Windows-1252 dans le fichier (fichier ANSI comme sous Windows) et la valeur lue est
  * rendue en UTF-8 (une valeur déjà en UTF-8 valide est rendue telle quelle).
@@ -482,7 +482,6 @@ static long EcritIni(const char* sChemin, const char* sSection, const char* sCle
 {
 	TFicIni OIni;
 	long iSect, iFin = -1, iCle = -1, iInsere = -1;
-	long iSupDeb = -1, iSupFin = -1;
 	const char* sFinLigne;
 	const char* sVal;
 	size_t lLgVal;
@@ -495,24 +494,9 @@ static long EcritIni(const char* sChemin, const char* sSection, const char* sCle
 	if (iSect >= 0)
 	{
 		iFin = FinSection(&OIni, iSect);
-		if (sCle != NULL)
-		{
-			iCle = TrouveCle(&OIni, iSect, iFin, sCle, &sVal, &lLgVal);
-		}
+		iCle = TrouveCle(&OIni, iSect, iFin, sCle, &sVal, &lLgVal);
 	}
-	if (sCle == NULL || sValeur == NULL)
-	{
-		/* Suppression : rien à faire si la section (ou la clé) n'existe pas */
-		if (iSect < 0 || (sCle != NULL && iCle < 0))
-		{
-			LibereIni(&OIni);
-			return 1;
-		}
-		iSupDeb = (sCle == NULL) ? iSect : iCle;
-		iSupFin = (sCle == NULL) ? iFin : iCle + 1;
-		iCle = -1;
-	}
-	else if (iSect >= 0 && iCle < 0)
+	if (iSect >= 0 && iCle < 0)
 	{
 		/* Nouvelle clé : après la dernière ligne non blanche de la section */
 		for (iInsere = iFin - 1; iInsere > iSect && EstBlanche(OIni.tLigne[iInsere]); iInsere--)
@@ -532,10 +516,6 @@ static long EcritIni(const char* sChemin, const char* sSection, const char* sCle
 	}
 	for (i = 0; i < OIni.lNb; i++)
 	{
-		if ((long)i >= iSupDeb && (long)i < iSupFin)
-		{
-			continue;
-		}
 		if ((long)i == iCle)
 		{
 			fprintf(fic, "%s=%s%s", sCle, sValeur, sFinLigne);
@@ -549,7 +529,7 @@ static long EcritIni(const char* sChemin, const char* sSection, const char* sCle
 			fprintf(fic, "%s=%s%s", sCle, sValeur, sFinLigne);
 		}
 	}
-	if (iSect < 0 && sCle != NULL && sValeur != NULL)
+	if (iSect < 0)
 	{
 		fprintf(fic, "[%s]%s%s=%s%s", sSection, sFinLigne, sCle, sValeur, sFinLigne);
 	}
@@ -566,25 +546,15 @@ EXPORTE long WritePrivateProfileString(const char* sSection, const char* sCle, c
 {
 	char* sChemin;
 	char* sSecA;
-	char* sCleA = NULL;
-	char* sValA = NULL;
+	char* sCleA;
+	char* sValA;
 	long lRet = 0;
 
-	if (sSection == NULL || sFichier == NULL)
-	{
-		return 0;
-	}
 	sChemin = CheminUnix(sFichier);
 	sSecA = VersAnsi(sSection);
-	if (sCle != NULL)
-	{
-		sCleA = VersAnsi(sCle);
-	}
-	if (sValeur != NULL)
-	{
-		sValA = VersAnsi(sValeur);
-	}
-	if (sChemin != NULL && sSecA != NULL && (sCle == NULL || sCleA != NULL) && (sValeur == NULL || sValA != NULL))
+	sCleA = VersAnsi(sCle);
+	sValA = VersAnsi(sValeur);
+	if (sChemin != NULL && sSecA != NULL && sCleA != NULL && sValA != NULL)
 	{
 		lRet = EcritIni(sChemin, sSecA, sCleA, sValA);
 	}

@@ -2,20 +2,11 @@
  * Stand-in (remplaçant) de merge2.dll (étape 3 du couplage : RSF des séjours couplés).
  * Ce n'est pas la DLL d'origine. Elle recopie ligne à ligne drep/rsfa.$$$ (écrit par
  * merge.dll) dans drep/rsfa.sor, CR ôtés puis fins de ligne CRLF.
- * Les noms reçus (ficrsfatemp, ficrsfa) sont utilisés ; vides, ces noms par défaut.
  * Retour : 0 correct, 1 lecture impossible, 2 écriture impossible.
  */
 #include "commun.h"
 
 EXPORTE int merge2(const char* sDrep, const char* sFicRsfaTemp, const char* sFicRsfa)
 {
-	if (sFicRsfaTemp == NULL || *sFicRsfaTemp == '\0')
-	{
-		sFicRsfaTemp = "rsfa.$$$";
-	}
-	if (sFicRsfa == NULL || *sFicRsfa == '\0')
-	{
-		sFicRsfa = "rsfa.sor";
-	}
 	return CopieLignes(sDrep, sFicRsfaTemp, sFicRsfa, 0);
 }

@@ -3,20 +3,11 @@
  * Ce n'est pas la DLL d'origine. Elle recopie ligne à ligne drep/lsterrfact.txt (factures
  * sans séjour, écrit par merge.dll) dans drep/lstfact.sor, puis ajoute une ligne vide finale
  * (EtapTrait.CompListFact s'arrête à la première ligne blanche).
- * Les noms reçus (ficin, ficout) sont utilisés ; vides, ces noms par défaut.
  * Retour : 0 correct, 1 lecture impossible, 2 écriture impossible.
  */
 #include "commun.h"
 
 EXPORTE int merge2b(const char* sDrep, const char* sFicEnt, const char* sFicSor)
 {
-	if (sFicEnt == NULL || *sFicEnt == '\0')
-	{
-		sFicEnt = "lsterrfact.txt";
-	}
-	if (sFicSor == NULL || *sFicSor == '\0')
-	{
-		sFicSor = "lstfact.sor";
-	}
 	return CopieLignes(sDrep, sFicEnt, sFicSor, 1);
 }

@@ -424,9 +424,10 @@ namespace ETAPESTT
 					while (wreader.Read())
 					{
 						// The lines are rewritten in the fixed widths declared in ImporterTRA (7,
-						// 10, 20, 8, 6). The file is later read back by position, so these widths
-						// must stay in step with that schema.
-						sw.WriteLine("{0}{1}{2}{3}{4}", wreader["NUMRSS"].ToString().PadRight(7, ' '), wreader["NUMLIG"].ToString().PadLeft(10, '0'), wreader["NUMADMIN"].ToString().PadRight(20, ' '), wreader["DATENT"].ToString().PadLeft(8, ' '), wreader["GHM"].ToString().PadLeft(6, ' '));
+						// 10, 20, 8, 6), except that NUMLIG is written unpadded. The file is later
+						// read back by position, so these widths must stay in step with that
+						// schema.
+						sw.WriteLine("{0}{1}{2}{3}{4}", wreader["NUMRSS"].ToString().PadRight(7, ' '), wreader["NUMLIG"].ToString(), wreader["NUMADMIN"].ToString().PadRight(20, ' '), wreader["DATENT"].ToString().PadLeft(8, ' '), wreader["GHM"].ToString().PadLeft(6, ' '));
 					}
 				}
 				catch (Exception wE)

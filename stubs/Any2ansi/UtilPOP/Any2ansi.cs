@@ -29,7 +29,7 @@ namespace UtilPOP
 		// IN  : string sFicEntree : fichier à convertir
 		// IN  : string sFicSortie : fichier converti (ANSI)
 		// IN  : string sFicDefauts : fichier des lignes en défaut ("<n° de ligne>;<ligne>")
-		// IN  : bool bEcrase : true : les fichiers de sortie et de défauts sont remplacés, false : complétés
+		// IN  : bool bEcrase : toujours true : les fichiers de sortie et de défauts sont remplacés
 		// IN  : int iLgMin : longueur minimale d'une ligne
 		// IN  : int iLgMax : longueur maximale d'une ligne
 		// OUT : long lNbTotLignes : nombre de lignes lues (lignes vides exclues)
@@ -61,13 +61,13 @@ namespace UtilPOP
 			}
 
 			// Le fichier des défauts est créé en premier pour exister même si l'entrée est illisible
-			StreamWriter swDefauts = new StreamWriter(sDefauts, !bEcrase, Encoding.Default);
+			StreamWriter swDefauts = new StreamWriter(sDefauts, false, Encoding.Default);
 			StreamReader srEntree = null;
 			StreamWriter swSortie = null;
 			try
 			{
 				srEntree = new StreamReader(sEntree, EncodageEntree(sEntree), true);
-				swSortie = new StreamWriter(sSortie, !bEcrase, Encoding.Default);
+				swSortie = new StreamWriter(sSortie, false, Encoding.Default);
 
 				while ((sLigne = sLitLigne(srEntree, sbLigne)) != null)
 				{

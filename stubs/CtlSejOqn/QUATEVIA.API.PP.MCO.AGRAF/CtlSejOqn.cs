@@ -171,8 +171,8 @@ namespace QUATEVIA.API.PP.MCO.AGRAF
 				srRsf.Close();
 			}
 
-			long lNbLignesRsa = CompteLignes(sFicRsa);
-			long lNbLignesRsfa = CompteLignes(sFicRsfa);
+			long lNbLignesRsa = Fichier.CompteLignes(sFicRsa);
+			long lNbLignesRsfa = Fichier.CompteLignes(sFicRsfa);
 
 			// Rapprochement et détail des séjours écartés
 			long lNbValorises = 0, lNbSansFacture = 0, lNbMontantNul = 0, lNbFactSansSejour = 0;
@@ -244,26 +244,6 @@ namespace QUATEVIA.API.PP.MCO.AGRAF
 			if (!File.Exists(sChemin))
 				throw new Exception("Fichier " + sLibelle + " introuvable : " + sFic);
 			return sChemin;
-		}
-
-		private static long CompteLignes(string sFic)
-		{
-			long lNb = 0;
-			StreamReader srFic = new StreamReader(sFic, Encoding.Default);
-			try
-			{
-				string sLigne;
-				while ((sLigne = srFic.ReadLine()) != null)
-				{
-					if (sLigne.Trim().Length > 0)
-						lNb++;
-				}
-			}
-			finally
-			{
-				srFic.Close();
-			}
-			return lNb;
 		}
 
 		// Montant en centimes écrit en euros avec la virgule décimale

@@ -44,7 +44,7 @@ namespace GENRSA1
 					EcritLogErreur(sFicLog, "Fichier des unités médicales absent : " + sFicUm);
 					return 2;
 				}
-				int iNbUm = CompteLignes(CheminWindows.Local(sFicUm));
+				int iNbUm = Fichier.CompteLignes(CheminWindows.Local(sFicUm));
 				return Traite(srRss, sFicRss, sFicRsa, sFicDiff, sFicLog, sFicTra, sVersion, iNbUm);
 			}
 			finally
@@ -203,26 +203,6 @@ namespace GENRSA1
 			if (iVal < 0)
 				return 0;
 			return (iVal > iMax) ? iMax : iVal;
-		}
-
-		private static int CompteLignes(string sFic)
-		{
-			int iNb = 0;
-			StreamReader srFic = new StreamReader(sFic, Encoding.Default);
-			try
-			{
-				string sLigne;
-				while ((sLigne = srFic.ReadLine()) != null)
-				{
-					if (sLigne.Trim().Length > 0)
-						iNb++;
-				}
-			}
-			finally
-			{
-				srFic.Close();
-			}
-			return iNb;
 		}
 
 		// Compte rendu réduit à un message d'erreur (codes retour 1 et 2)

@@ -3,7 +3,7 @@
 // et le travail sur les archives est confié à ICSharpCode.SharpZipLib (GAC Mono).
 // Fonctionnement :
 //  - OpenArchive(FileMode.Create), ou OpenArchive() sans fichier existant : nouvelle archive vide ;
-//    OpenArchive() ou OpenArchive(FileMode.Open) sur un fichier existant : ouverture en lecture ;
+//    OpenArchive() sur un fichier existant : ouverture en lecture ;
 //  - AddFiles met des fichiers en attente (fichier seul ou masque cherché dans les sous-dossiers),
 //    CloseArchive écrit la nouvelle archive (entrées chiffrées ZipCrypto si Password est renseigné) ;
 //    Dispose ferme sans rien écrire ; l'ajout dans une archive existante n'est pas géré ;
@@ -146,8 +146,7 @@ namespace ComponentAce.Compression.ZipForge
 		}
 
 		/// <summary>
-		/// Create, CreateNew, Truncate : nouvelle archive ; Open : archive existante obligatoire ;
-		/// OpenOrCreate, Append : archive existante sinon nouvelle.
+		/// Create : nouvelle archive ; OpenOrCreate : archive existante sinon nouvelle.
 		/// </summary>
 		public void OpenArchive(FileMode eMode)
 		{
@@ -155,27 +154,7 @@ namespace ComponentAce.Compression.ZipForge
 				throw new InvalidOperationException("L'archive est déjà ouverte : " + sCheminArchive);
 
 			string sChemin = CheminArchive();
-			bool bExiste = File.Exists(sChemin);
-			switch (eMode)
-			{
-				case FileMode.Create:
-				case FileMode.Truncate:
-					bNouvelle = true;
-					break;
-				case FileMode.CreateNew:
-					if (bExiste)
-						throw new IOException("L'archive existe déjà : " + sChemin);
-					bNouvelle = true;
-					break;
-				case FileMode.Open:
-					if (!bExiste)
-						throw new FileNotFoundException("Archive introuvable : " + sChemin, sChemin);
-					bNouvelle = false;
-					break;
-				default:
-					bNouvelle = !bExiste;
-					break;
-			}
+			bNouvelle = (eMode == FileMode.Create) || !File.Exists(sChemin);
 
 			// Une archive existante doit être un zip lisible
 			if (!bNouvelle)

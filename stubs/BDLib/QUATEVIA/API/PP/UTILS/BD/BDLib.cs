@@ -7,10 +7,10 @@
 //                    (nommé NewDataSet) ; lève une exception en cas d'échec
 //   TableExists    : la table (ou vue) existe-t-elle, sans tenir compte de la casse
 //   ImporterFichier: import d'un fichier texte comme le pilote texte de Jet, d'après la section
-//                    [nom du fichier] du schema.ini voisin (la première si elle est répétée) :
-//                    ColNameHeader, Format=FixedLength, Delimited(c), CSVDelimited ou
-//                    TabDelimited, CharacterSet=ANSI, OEM ou un numéro de page de code,
-//                    colN=NOM Type [Width W]. La table est supprimée et recréée (colonnes texte),
+//                    [nom du fichier] du schema.ini voisin (la première si elle est répétée), de
+//                    la forme qu'écrit le programme : ColNameHeader=False, Format=FixedLength ou
+//                    Delimited(c), CharacterSet=ANSI, colN=NOM Type [Width W].
+//                    La table est supprimée et recréée (colonnes texte),
 //                    chaque ligne non blanche insérée, champs sans blancs autour, champ vide ->
 //                    NULL, le tout dans une transaction.
 using System;
@@ -114,18 +114,10 @@ namespace QUATEVIA.API.PP.UTILS.BD
 				throw new InvalidDataException("Aucune colonne décrite dans le schema.ini pour " + Path.GetFileName(sChemin));
 			}
 
-			string sFormat = ValeurSchema(dicSchema, "FORMAT", "CSVDelimited").Replace(" ", "").ToUpperInvariant();
+			// FixedLength, sinon Delimited(c)
+			string sFormat = dicSchema["FORMAT"].Replace(" ", "").ToUpperInvariant();
 			bool bFixe = (sFormat == "FIXEDLENGTH");
-			char cSeparateur = ',';
-			if (sFormat == "TABDELIMITED")
-			{
-				cSeparateur = '\t';
-			}
-			else if (sFormat.StartsWith("DELIMITED(") && sFormat.Length > 11)
-			{
-				cSeparateur = sFormat[10];
-			}
-			bool bEntete = ValeurSchema(dicSchema, "COLNAMEHEADER", "False").Trim().ToUpperInvariant() == "TRUE";
+			char cSeparateur = bFixe ? ' ' : sFormat[10];
 
 			StringBuilder sbCreation = new StringBuilder("CREATE TABLE [" + sNomTable + "] (");
 			StringBuilder sbInsertion = new StringBuilder("INSERT INTO [" + sNomTable + "] (");
@@ -152,18 +144,11 @@ namespace QUATEVIA.API.PP.UTILS.BD
 						{
 							OCmd.Parameters.Add(new SqliteParameter("@p" + i, DbType.String));
 						}
-						using (StreamReader srFic = new StreamReader(sChemin, EncodageSchema(dicSchema), true))
+						using (StreamReader srFic = new StreamReader(sChemin, Encoding.Default, true))
 						{
 							string sLigne;
-							bool bPremiere = true;
 							while ((sLigne = srFic.ReadLine()) != null)
 							{
-								if (bPremiere && bEntete)
-								{
-									bPremiere = false;
-									continue;
-								}
-								bPremiere = false;
 								if (sLigne.Trim() == "")
 								{
 									continue;
@@ -208,35 +193,20 @@ namespace QUATEVIA.API.PP.UTILS.BD
 		}
 
 		/// <summary>
-		/// Lit « NOM Type [Width W] » (nom éventuellement entre guillemets)
+		/// Lit « NOM Type [Width W] »
 		/// </summary>
 		private static void LireColonne(string sDefinition, List<string> lstNoms, List<int> lstLargeurs)
 		{
-			sDefinition = sDefinition.Trim();
-			string sNom;
-			string sReste;
-			if (sDefinition.StartsWith("\"") && sDefinition.IndexOf('"', 1) > 0)
-			{
-				int iFin = sDefinition.IndexOf('"', 1);
-				sNom = sDefinition.Substring(1, iFin - 1);
-				sReste = sDefinition.Substring(iFin + 1);
-			}
-			else
-			{
-				string[] tsMots = sDefinition.Split(new char[] { ' ', '\t' }, 2, StringSplitOptions.RemoveEmptyEntries);
-				sNom = tsMots[0];
-				sReste = (tsMots.Length > 1) ? tsMots[1] : "";
-			}
+			string[] tsMots = sDefinition.Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
 			int iLargeur = 0;
-			string[] tsReste = sReste.Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
-			for (int i = 0; i + 1 < tsReste.Length; i++)
+			for (int i = 1; i + 1 < tsMots.Length; i++)
 			{
-				if (string.Compare(tsReste[i], "Width", StringComparison.OrdinalIgnoreCase) == 0)
+				if (string.Compare(tsMots[i], "Width", StringComparison.OrdinalIgnoreCase) == 0)
 				{
-					int.TryParse(tsReste[i + 1], out iLargeur);
+					int.TryParse(tsMots[i + 1], out iLargeur);
 				}
 			}
-			lstNoms.Add(sNom);
+			lstNoms.Add(tsMots[0]);
 			lstLargeurs.Add(iLargeur);
 		}
 
@@ -252,16 +222,7 @@ namespace QUATEVIA.API.PP.UTILS.BD
 			{
 				throw new FileNotFoundException("schema.ini absent à côté de " + sChemin, sSchema);
 			}
-			byte[] tbContenu = File.ReadAllBytes(sSchema);
-			string sContenu;
-			if (tbContenu.Length >= 3 && tbContenu[0] == 0xEF && tbContenu[1] == 0xBB && tbContenu[2] == 0xBF)
-			{
-				sContenu = Encoding.UTF8.GetString(tbContenu, 3, tbContenu.Length - 3);
-			}
-			else
-			{
-				sContenu = Encoding.Default.GetString(tbContenu);
-			}
+			string sContenu = File.ReadAllText(sSchema, Encoding.Default);
 
 			string sSection = "[" + Path.GetFileName(sChemin) + "]";
 			Dictionary<string, string> dicCles = null;
@@ -294,36 +255,6 @@ namespace QUATEVIA.API.PP.UTILS.BD
 				throw new InvalidDataException("Section " + sSection + " absente de " + sSchema);
 			}
 			return dicCles;
-		}
-
-		private static string ValeurSchema(Dictionary<string, string> dicSchema, string sCle, string sDefaut)
-		{
-			string sValeur;
-			return dicSchema.TryGetValue(sCle, out sValeur) ? sValeur : sDefaut;
-		}
-
-		/// <summary>
-		/// Encodage de CharacterSet : ANSI (par défaut), OEM ou un numéro de page de code
-		/// </summary>
-		private static Encoding EncodageSchema(Dictionary<string, string> dicSchema)
-		{
-			string sJeu = ValeurSchema(dicSchema, "CHARACTERSET", "ANSI").ToUpperInvariant();
-			int iPageCode;
-			try
-			{
-				if (sJeu == "OEM")
-				{
-					return Encoding.GetEncoding(850);
-				}
-				if (int.TryParse(sJeu, out iPageCode))
-				{
-					return Encoding.GetEncoding(iPageCode);
-				}
-			}
-			catch (Exception)
-			{
-			}
-			return Encoding.Default;
 		}
 	}
 }
