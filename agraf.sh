@@ -12,5 +12,5 @@ if mkdir -p "/Program Files/e-POP" 2>/dev/null; then
 	cp "$ICI/stubs/ePOP/e-POP.exe" "$POSTE/C:\\Program Files\\e-POP\\e-POP.exe"
 fi
 cd "$POSTE" || exit 1
-export MONO_IOMAP=all LANG=fr_FR.ISO-8859-1 PATH="$ICI/stubs/bin:$PATH"
+export MONO_IOMAP=all LANG=fr_FR.ISO-8859-1 PATH="$ICI/stubs/bin:$PATH" FONTCONFIG_FILE="$ICI/stubs/polices/fonts.conf"
 exec sh "$ICI/stubs/bin/avececran" env LD_PRELOAD="$ICI/build/agraf/libouvreur.so" mono "$ICI/build/agraf/agraf.exe" "$@"
