@@ -36,12 +36,12 @@ namespace tests
 
 			// Rapport d'import : une ligne par rejet, codes 1 à 4, et la ligne de longueur fausse (9)
 			string sErr = String.Join("\n", Poste.Lignes(OCnf.sDirLog + "/" + Poste.NomTt + ".ium.import.err.txt"));
-			foreach (string sRejet in new string[] { "9;7;0707", "1;0404;77;01012007;010", "2;0505;01;01012007;0AB", "3;0606;01;31132007;010", "4;0101;03;01012007;030" })
+			foreach (string sRejet in new string[] { "9;7;0707", "1;0404;77;01012007;010", "2;0505;01;01012007;0AB", "3;0606;01;31132007;010", "4;0101;03;01012007;030", "2;0808;01;01012007;" })
 			{
 				csUnit.Assert.True(sErr.IndexOf(sRejet) >= 0, sRejet + " dans " + sErr);
 			}
 			string sLog = String.Join("\n", Poste.Lignes(OCnf.sDirWks + "/temp/logUM.txt"));
-			csUnit.Assert.True(sLog.IndexOf("corrects:   2") > 0 && sLog.IndexOf("erronés :   4") > 0, sLog);
+			csUnit.Assert.True(sLog.IndexOf("corrects:   2") > 0 && sLog.IndexOf("erronés :   5") > 0, sLog);
 
 			// Effectifs et pourcentages par UM : 5 RUM, 4 séjours
 			TraitUM OTrUm = (TraitUM)Prive.Champ(OFr, "OTtUmCur");
@@ -75,6 +75,11 @@ namespace tests
 				Prive.Clic(OFr, "btTraitChoixUm_Click");
 			}
 			csUnit.Assert.Equals(3, iNbLignes, "lignes du mode MOD");
+
+			// Fichier d'UM effacé : l'étape 1 est refaite en entier, sans import d'UM
+			Prive.Clic(OFr, "btClear2_Click");
+			Poste.Etape1(OFr);
+			csUnit.Assert.False(File.Exists(OCnf.sDirLog + "/" + Poste.NomTt + ".ium.import.err.txt"), "étape 1 refaite sans le fichier d'UM");
 			Poste.Ferme(OFr);
 		}
 

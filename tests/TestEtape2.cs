@@ -34,8 +34,10 @@ namespace tests
 			traitement.frTraitement OFr = Poste.Ouvre("rss_groupe.txt", "um_info.txt", "rsf_factures.txt");
 			OConfig OCnf = Installation.NouvConfig();
 			Poste.Etape1(OFr);
+			File.WriteAllText(OCnf.sDirSauv + "/ancien.rsa", "");
 			Repondeur ORep = Poste.Etape2(OFr);
 			csUnit.Assert.True(ORep.AVu("Insérer la disquette Image FOIN"), "disquette demandée");
+			csUnit.Assert.False(File.Exists(OCnf.sDirSauv + "/ancien.rsa"), "ancien fichier produit retiré de la sauvegarde");
 			csUnit.Assert.True(ORep.AVu("certain nombre d'erreur au niveau de la correspondance"), "séjour sans facture et facture sans séjour");
 			csUnit.Assert.True(ORep.AVu("Traitement terminé"), String.Join(" | ", (string[])ORep.Messages.ToArray(typeof(string))));
 
@@ -81,6 +83,17 @@ namespace tests
 			{
 				csUnit.Assert.True(sRapport.IndexOf(sSection) > 0, sSection);
 			}
+			// Un compte rendu qui contient "<" ou "&" laisse le rapport lisible
+			File.AppendAllText(new Ini.IniFile(OCnf.sFicIni).IniReadValue("AGRAF", "FicCtlRsf"), "Montants < 0 & rejets\n");
+			EtapTrait OEtap = new EtapTrait();
+			OEtap.OCnfCur = OCnf;
+			OEtap.GestLog();
+			System.Xml.XmlTextReader OLecteur = new System.Xml.XmlTextReader(OCnf.sDirFmt + "/result_log.xml");
+			OLecteur.Namespaces = false;
+			while (OLecteur.Read())
+			{
+			}
+			OLecteur.Close();
 			using (Repondeur ORepVisu = new Repondeur())
 			using (Ouvreurs OOuv = new Ouvreurs())
 			{
@@ -106,6 +119,7 @@ namespace tests
 			File.AppendAllText(Installation.NouvConfig().sDirWks + "/temp/ium.res.txt", "0909  01012008   \n");
 			ORep = Poste.Etape2(OFr);
 			csUnit.Assert.True(ORep.AVu("a été erronée, veuillez la refaire"), "ium.res.txt modifié");
+			csUnit.Assert.False((bool)Prive.Champ(OFr, "bValidUm"), "étape 1 à refaire en entier");
 
 			// Annulation à la demande de la disquette
 			Poste.Etape1(OFr);
@@ -121,6 +135,12 @@ namespace tests
 			Poste.Etape1(OFr);
 			ORep = Poste.Etape2(OFr);
 			csUnit.Assert.True(ORep.AVu("L'un des fichier n'est pas indiqué"), "RSF absent");
+
+			// Puis un fichier de factures aux enregistrements tous trop longs
+			OFr.sFicRSFEnt = Installation.EcritFichier("rsf_trop_long.txt", new string[] { "A1234567891001   " + new string('0', 233) });
+			OFr.InitFicEnt();
+			ORep = Poste.Etape2(OFr);
+			csUnit.Assert.True(ORep.AVu("Le fichier de factures n'existe pas ou est vide"), String.Join(" | ", (string[])ORep.Messages.ToArray(typeof(string))));
 			Poste.Ferme(OFr);
 		}
 

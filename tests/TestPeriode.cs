@@ -18,9 +18,11 @@ namespace tests
 		{
 			OGestionInterface OGst = new OGestionInterface();
 			OGst.OConfCurr = Installation.NouvConfig();
-			string[] tPer = new string[] { "1", "3", "6" };
-			int[] tNb = new int[] { 12, 4, 2 };
-			string[] tDeuxieme = new string[] { "du 1er Janvier au 29 Février (M2)", "du 1er Janvier au 30 Juin (T2)", "du 1er Janvier au 31 Décembre (S2)" };
+			// Périodicité absente : mensuelle, pour la liste comme pour le mois de fin
+			string[] tPer = new string[] { "1", "3", "6", null };
+			int[] tNb = new int[] { 12, 4, 2, 12 };
+			string[] tDeuxieme = new string[] { "du 1er Janvier au 29 Février (M2)", "du 1er Janvier au 30 Juin (T2)", "du 1er Janvier au 31 Décembre (S2)", "du 1er Janvier au 29 Février (M2)" };
+			string[] tMoisFin = new string[] { "2", "6", "12", "2" };
 			try
 			{
 				for (int i = 0; i < tPer.Length; i++)
@@ -36,7 +38,7 @@ namespace tests
 					csUnit.Assert.Equals(tNb[i] + 1, cbPeriode.Items.Count, "périodes et période de test");
 					csUnit.Assert.Equals(tDeuxieme[i], cbPeriode.Items[1], "deuxième période");
 					cbPeriode.SelectedIndex = 1;
-					csUnit.Assert.Equals((2 * Convert.ToInt32(tPer[i])).ToString(), OGst.RenvoiPer(cbPeriode), "mois de fin de la deuxième période");
+					csUnit.Assert.Equals(tMoisFin[i], OGst.RenvoiPer(cbPeriode), "mois de fin de la deuxième période");
 					cbPeriode.SelectedIndex = cbPeriode.Items.Count - 1;
 					csUnit.Assert.Equals("0", OGst.RenvoiPer(cbPeriode), "période de test");
 				}

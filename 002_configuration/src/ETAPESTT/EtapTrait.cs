@@ -424,10 +424,9 @@ namespace ETAPESTT
 					while (wreader.Read())
 					{
 						// The lines are rewritten in the fixed widths declared in ImporterTRA (7,
-						// 10, 20, 8, 6), except that NUMLIG is written unpadded. The file is later
-						// read back by position, so these widths must stay in step with that
-						// schema.
-						sw.WriteLine("{0}{1}{2}{3}{4}", wreader["NUMRSS"].ToString().PadRight(7, ' '), wreader["NUMLIG"].ToString(), wreader["NUMADMIN"].ToString().PadRight(20, ' '), wreader["DATENT"].ToString().PadLeft(8, ' '), wreader["GHM"].ToString().PadLeft(6, ' '));
+						// 10, 20, 8, 6), NUMLIG zero-padded. The file is later read back by
+						// position, so these widths must stay in step with that schema.
+						sw.WriteLine("{0}{1}{2}{3}{4}", wreader["NUMRSS"].ToString().PadRight(7, ' '), wreader["NUMLIG"].ToString().PadLeft(10, '0'), wreader["NUMADMIN"].ToString().PadRight(20, ' '), wreader["DATENT"].ToString().PadLeft(8, ' '), wreader["GHM"].ToString().PadLeft(6, ' '));
 					}
 				}
 				catch (Exception wE)
@@ -453,13 +452,13 @@ namespace ETAPESTT
 					wrequete.Dispose();
 				if (wconnexion != null)
 					wconnexion.Dispose();
+				sw.Close();
 			}
-			sw.Close();
 			if (File.Exists(sNomFicTra))
 				File.Delete(sNomFicTra);
 			// The ".def" file is written next to the TRA file and then renamed over it, so the TRA
 			// file is only replaced after the full export has succeeded. If the export throws, the
-			// stream is never closed and the original TRA file stays untouched.
+			// stream is still closed and the original TRA file stays untouched.
 			Util.Rename(sNomFicTra + ".def", sNomFicTra);
 		}
 
@@ -788,7 +787,11 @@ namespace ETAPESTT
 			QUATEVIA.API.PP.MCO.AGRAF.ControlRSF wctlvar = new QUATEVIA.API.PP.MCO.AGRAF.ControlRSF();
 			StreamWriter sCltErr = new StreamWriter(iniCur.IniReadValue("AGRAF", "FicCtlRsfErr"), true, Encoding.Default);
 
-			CreaFicEpur(sFicFacture, out FicRsfAnsi, "RSF");
+			if (CreaFicEpur(sFicFacture, out FicRsfAnsi, "RSF") == -1)
+			{
+				sCltErr.Close();
+				throw new OException("Le fichier de factures n'existe pas ou est vide, veuillez le modifier" + Environment.NewLine);
+			}
 
 			g_Fact = OCnfCur.sDirApp + "\\rsf_tt.txt";
 			// Destruction du dossier facture courant
@@ -1111,6 +1114,7 @@ namespace ETAPESTT
 			finally
 			{
 				srFactAnsi.Close();
+				swFact.Close();
 			}
 		}
 
@@ -1136,9 +1140,12 @@ namespace ETAPESTT
 				}
 				else
 				{
-					// Only generated output types are removed from the backup folder. Files of
-					// other types are kept.
-					SupprDossPattern (OCnfCur.sDirSauv, "*.rsa,*.ano,*.ium,*.rsfa,*.txt,*.err,*.ctl");
+					// Only generated output types are removed from the backup folder, one pattern
+					// at a time. Files of other types are kept.
+					foreach (string sMotif in "*.rsa,*.ano,*.ium,*.rsfa,*.txt,*.err,*.ctl".Split(','))
+					{
+						SupprDossPattern (OCnfCur.sDirSauv, sMotif);
+					}
 				}
 				if (!Directory.Exists(OCnfCur.sDirLog))
 				{
@@ -1233,16 +1240,16 @@ namespace ETAPESTT
 					swGenLog.WriteLine("<LOG>");
 					swGenLog.WriteLine("<TAGNOM>1</TAGNOM>");
 					swGenLog.WriteLine("<NOM><![CDATA[Compte-rendu Genrsap]]></NOM>");
-					// Log text is inserted into CONT without escaping or a CDATA wrapper, so a "<"
-					// or "&" in a log file makes the XML report malformed.
-					swGenLog.WriteLine("<CONT name=\"\">");
+					// Log text is inserted into CONT inside a CDATA section, so a "<" or "&" in a
+					// log file stays text and the XML report stays well formed.
+					swGenLog.WriteLine("<CONT name=\"\"><![CDATA[");
 					StreamReader srCur = new StreamReader(sFicLu, Encoding.Default);
 					swGenLog.Write(srCur.ReadToEnd());
 					srCur.Close();
-					swGenLog.WriteLine("</CONT>");
-					swGenLog.WriteLine("<CONT name=\"A VOIR\">");
+					swGenLog.WriteLine("]]></CONT>");
+					swGenLog.WriteLine("<CONT name=\"A VOIR\"><![CDATA[");
 					Util.ConcatFic(iniCur.IniReadValue("AGRAF", "FicDblLog"),swGenLog);
-					swGenLog.WriteLine("</CONT>");
+					swGenLog.WriteLine("]]></CONT>");
 					if (File.Exists(iniCur.IniReadValue("AGRAF", "FicDblErr")))
 					{
 						swGenLog.WriteLine("<FICERR name=\"\"><![CDATA[" + iniCur.IniReadValue("AGRAF", "FicDblErr") + "]]></FICERR>");
@@ -1256,11 +1263,11 @@ namespace ETAPESTT
 					swGenLog.WriteLine("<LOG>");
 					swGenLog.WriteLine("<TAGNOM>2</TAGNOM>");
 					swGenLog.WriteLine("<NOM><![CDATA[Rapport de contrôles sur factures]]></NOM>");
-					swGenLog.WriteLine("<CONT name=\"\">");
+					swGenLog.WriteLine("<CONT name=\"\"><![CDATA[");
 					StreamReader srCur = new StreamReader(sFicLu, Encoding.Default);
 					swGenLog.Write(srCur.ReadToEnd());
 					srCur.Close();
-					swGenLog.WriteLine("</CONT>");
+					swGenLog.WriteLine("]]></CONT>");
 					swGenLog.WriteLine("<FICERR name=\"\"><![CDATA[" + iniCur.IniReadValue("AGRAF", "FicCtlRsfErr") + "]]></FICERR>");
 					if (File.Exists(iniCur.IniReadValue("AGRAF", "FicFactErr")))
 					{
@@ -1274,11 +1281,11 @@ namespace ETAPESTT
 					swGenLog.WriteLine("<LOG>");
 					swGenLog.WriteLine("<TAGNOM>3</TAGNOM>");
 					swGenLog.WriteLine("<NOM><![CDATA[Erreur de couplage]]></NOM>");
-					swGenLog.WriteLine("<CONT name=\"\">");
+					swGenLog.WriteLine("<CONT name=\"\"><![CDATA[");
 					StreamReader srCur = new StreamReader(sFicLu, Encoding.Default);
 					swGenLog.Write(srCur.ReadToEnd());
 					srCur.Close();
-					swGenLog.WriteLine("</CONT>");
+					swGenLog.WriteLine("]]></CONT>");
 					swGenLog.WriteLine("<FICERR name=\"\"><![CDATA[" + iniCur.IniReadValue("AGRAF", "FicMergeErr") + "]]></FICERR>");
 					swGenLog.WriteLine("</LOG>");
 				}
@@ -1288,11 +1295,11 @@ namespace ETAPESTT
 					swGenLog.WriteLine("<LOG>");
 					swGenLog.WriteLine("<TAGNOM>6</TAGNOM>");
 					swGenLog.WriteLine("<NOM><![CDATA[Détection des séjours non pris en compte dans la valorisation]]></NOM>");
-					swGenLog.WriteLine("<CONT name=\"\">");
+					swGenLog.WriteLine("<CONT name=\"\"><![CDATA[");
 					StreamReader srCur = new StreamReader(sFicLu, Encoding.Default);
 					swGenLog.Write(srCur.ReadToEnd());
 					srCur.Close();
-					swGenLog.WriteLine("</CONT>");
+					swGenLog.WriteLine("]]></CONT>");
 					swGenLog.WriteLine("<FICERR name=\"\"><![CDATA[" + iniCur.IniReadValue("AGRAF", "FicValRsfErr") + "]]></FICERR>");
 					swGenLog.WriteLine("</LOG>");
 				}
@@ -1302,11 +1309,11 @@ namespace ETAPESTT
 					swGenLog.WriteLine("<LOG>");
 					swGenLog.WriteLine("<TAGNOM>5</TAGNOM>");
 					swGenLog.WriteLine("<NOM><![CDATA[Rapport de l'importation du fichier d'information des UM]]></NOM>");
-					swGenLog.WriteLine("<CONT name=\"\">");
+					swGenLog.WriteLine("<CONT name=\"\"><![CDATA[");
 					StreamReader srCur = new StreamReader(sFicLu, Encoding.Default);
 					swGenLog.Write(srCur.ReadToEnd());
 					srCur.Close();
-					swGenLog.WriteLine("</CONT>");
+					swGenLog.WriteLine("]]></CONT>");
 					swGenLog.WriteLine("<FICERR name=\"\"><![CDATA[" + iniCur.IniReadValue("AGRAF", "FicUMImportErr") + "]]></FICERR>");
 					swGenLog.WriteLine("</LOG>");
 				}

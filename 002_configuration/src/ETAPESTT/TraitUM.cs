@@ -505,11 +505,13 @@ namespace ETAPESTT
 
                         nbKO++;
 
-                        // suppresion des lignes à effacer les 9 sont définitifs
+                        // suppresion des lignes à effacer les 9 sont définitifs ; un nombre de lits
+                        // vide est importé à NULL
                         OConn.doREQ_ACT("DELETE UM,TYPUM,NBLITS,DATEFFET FROM UM_TYP WHERE UM = '" +
                             EchapSql(drCur["UM"].ToString(), '\'') +
+                            (drCur.IsNull("NBLITS") ? "' AND NBLITS IS NULL AND TYPUM = '" :
                             "'AND NBLITS = '" + EchapSql(drCur["NBLITS"].ToString(), '\'') +
-                            "'  AND TYPUM = '" + EchapSql(drCur["TYPUM"].ToString(), '\'') +
+                            "'  AND TYPUM = '") + EchapSql(drCur["TYPUM"].ToString(), '\'') +
                             "' AND DATEFFET = '" + EchapSql(drCur["DATEFFET"].ToString(), '\'') + "'");
                     }
                 }
@@ -827,7 +829,7 @@ namespace ETAPESTT
 
             if (dtFin == null)
             {
-                return dtFin;
+                return new DataTable();
             }
 
             return dtFin;

@@ -366,7 +366,7 @@ namespace FileTransformer
 			int iFin = nb_transformations;
 			bool bLigneNonAEcrire = false;
 
-			StreamReader sr = new StreamReader(sFichierEntree);
+			StreamReader sr = new StreamReader(sFichierEntree, System.Text.Encoding.Default);
 			StreamWriter sw = new StreamWriter(sFichierSortie, false, System.Text.Encoding.Default);
 			// Log.txt is overwritten on each run, and the log directory is assumed to exist, as it
 			// is created by iGetHOSPPMSI.

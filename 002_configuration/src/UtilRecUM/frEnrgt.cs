@@ -429,7 +429,8 @@ namespace UtilRecUM
 		{
 			DataTable dtSplash=new DataTable();
 			dtSplash=(DataTable)(this.dataGrid1.DataSource);
-			if(dtSplash==null)
+			// En mode MOD, une grille vide vient d'une table des UM pas encore créée
+			if(dtSplash==null || (this.sModDem=="MOD" && dtSplash.Rows.Count==0))
 			{
 				if(this.sModDem=="MAJ")
 					MessageBox.Show("Le fichier source est fichier, veuillez modifier votre fichier","Avertissement",MessageBoxButtons.OK,MessageBoxIcon.Warning);
@@ -561,8 +562,10 @@ namespace UtilRecUM
 					this.tbDatEff.Text="";
 				}
 			}
-			catch
-			{}
+			catch(Exception error)
+			{
+				MessageBox.Show(error.Message,"Avertissement",MessageBoxButtons.OK,MessageBoxIcon.Warning);
+			}
 			finally
 			{
 				dtDgrid.Dispose();

@@ -99,10 +99,16 @@ namespace Utilite
 			{
 				// Lecture du fichier
 				StreamReader srLecture = new StreamReader(sNomFic, System.Text.Encoding.Default);
-				// On l'ajoute dans le fichier déjà ouvert
-				swFic.WriteLine(srLecture.ReadToEnd());
-                // On ferme le fichier de lecture
-                srLecture.Close();
+				try
+				{
+					// On l'ajoute dans le fichier déjà ouvert
+					swFic.WriteLine(srLecture.ReadToEnd());
+				}
+				finally
+				{
+					// On ferme le fichier de lecture
+					srLecture.Close();
+				}
 			} //fin if
 		} // fin del méthode
 		

@@ -116,7 +116,13 @@ namespace configuration
 		
 		private string RecupPer()
 		{
-			return RecupVariableSetting("periode");
+			string sPeriode = RecupVariableSetting("periode");
+			// Comme pour la liste des périodes, toute autre valeur, même absente, vaut mensuel.
+			if(sPeriode != "6" && sPeriode != "3" && sPeriode != "1")
+			{
+				sPeriode = "1";
+			}
+			return sPeriode;
 		}
 		private string RecupAnRef()
 		{

@@ -663,6 +663,7 @@ namespace Traitement
             if (!ooEtapes.VerifConfig())
             {
                 Application.Exit();
+                return;
             }
 
             oTraitUM.AjoutConfigFmt();

@@ -1034,6 +1034,7 @@ namespace traitement
 					oFrEnrgt.OTraitCurr = this.OTtUmCur;
 					oFrEnrgt.Initialise();
 					oFrEnrgt.ShowDialog();
+					oFrEnrgt.Dispose();
 				}
 				// This check also runs after the "MOD" branch. If the user cancels there, bValidUm
 				// stays true, so the export file and its signature are written again from the
@@ -1107,6 +1108,7 @@ namespace traitement
 						System.Windows.Forms.MessageBox.Show("L'étape [1- Gestion des unités médicales] a été erronée, veuillez la refaire", "Avertissement", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 						OCnfTt.RefreshDossiers();
 						OCnfTt.DeleteDossiers();
+						bValidUm = false;
 					}
 				}
 			}
@@ -1327,6 +1329,7 @@ namespace traitement
 		{
 			this.tbFicUmImport.Text = string.Empty;
 			this.sFicUMEnt = string.Empty;
+			bValidUm = false;
 		}
 
 		private void btClear3_Click(object sender, System.EventArgs e)

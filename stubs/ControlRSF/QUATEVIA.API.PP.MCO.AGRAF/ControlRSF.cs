@@ -4,7 +4,7 @@
 // fin du dernier champ), recopie les enregistrements acceptés dans ResultFile et écrit dans OutputDir :
 //   - rsf<type>.log.txt : enregistrements rejetés d'un type (écrit seulement s'il y a des rejets) ;
 //   - rsfinconnu.log.txt : enregistrements d'un type sans format (écrit seulement s'il y en a) ;
-//   - verifrsf.log.txt : les comptes, en français, sans '<' ni '&' (recopié dans un rapport XML).
+//   - verifrsf.log.txt : les comptes, en français (recopié dans un rapport XML).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -161,7 +161,7 @@ namespace QUATEVIA.API.PP.MCO.AGRAF
 			try
 			{
 				swLog.WriteLine("Contrôle des factures (remplaçant : contrôle de la longueur des enregistrements)");
-				swLog.WriteLine(Nettoie("Fichier contrôlé : " + sFileToControl));
+				swLog.WriteLine("Fichier contrôlé : " + sFileToControl);
 				swLog.WriteLine("En-tête : " + (bEnTete ? "présent, ignoré" : "absent"));
 				swLog.WriteLine("Lignes vides ignorées : " + lNbVides);
 				swLog.WriteLine("Enregistrements lus : " + lNbLus);
@@ -227,12 +227,6 @@ namespace QUATEVIA.API.PP.MCO.AGRAF
 			{
 				swFic.Close();
 			}
-		}
-
-		// Le compte rendu général est recopié sans protection dans un rapport XML : ni '<' ni '&'
-		private static string Nettoie(string sTexte)
-		{
-			return sTexte.Replace("&", "et").Replace("<", "(");
 		}
 	}
 }

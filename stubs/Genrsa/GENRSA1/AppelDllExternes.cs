@@ -5,7 +5,7 @@
 //   - une ligne de RSA simplifiée de 47 caractères (rsap1.$$$) ;
 //   - une ligne du fichier de correspondance TRA de 51 caractères ;
 //   - une ligne dans le fichier des différences de groupage quand ses RUM n'ont pas le même GHM ;
-// puis un court compte rendu en français (sans '<' ni '&' : il est recopié dans un rapport XML).
+// puis un court compte rendu en français (recopié dans un rapport XML).
 // Codes retour : 0 traitement fait, 1 RSS illisible, 2 fichier des UM absent.
 using System;
 using System.Collections.Generic;
@@ -109,9 +109,9 @@ namespace GENRSA1
 			StreamWriter swLog = new StreamWriter(CheminWindows.Local(sFicLog), false, Encoding.Default);
 			try
 			{
-				swLog.WriteLine(Nettoie("Compte rendu du groupage (remplaçant de GENRSA, version " + sVersion + ")"));
+				swLog.WriteLine("Compte rendu du groupage (remplaçant de GENRSA, version " + sVersion + ")");
 				swLog.WriteLine("Les GHM du fichier RSS groupé sont repris tels quels, sans regroupement.");
-				swLog.WriteLine(Nettoie("Fichier RSS groupé : " + sFicRss));
+				swLog.WriteLine("Fichier RSS groupé : " + sFicRss);
 				swLog.WriteLine("En-tête : " + (bEnTete ? "présent" : "absent"));
 				swLog.WriteLine("Lignes lues : " + lNbLignes);
 				swLog.WriteLine("Lignes ignorées (moins de " + LG_MIN_RUM + " caractères) : " + lNbIgnorees);
@@ -212,21 +212,13 @@ namespace GENRSA1
 			{
 				StreamWriter swLog = new StreamWriter(CheminWindows.Local(sFicLog), false, Encoding.Default);
 				swLog.WriteLine("Compte rendu du groupage (remplaçant de GENRSA)");
-				swLog.WriteLine(Nettoie(sMessage));
+				swLog.WriteLine(sMessage);
 				swLog.Close();
 			}
 			catch
 			{
 				// Compte rendu impossible à écrire : le code retour suffit à l'appelant
 			}
-		}
-
-		// Le compte rendu est recopié sans protection dans un rapport XML : ni '<' ni '&'
-		private static string Nettoie(string sTexte)
-		{
-			if (sTexte == null)
-				return string.Empty;
-			return sTexte.Replace("&", "et").Replace("<", "(");
 		}
 	}
 }
