@@ -54,12 +54,6 @@ namespace configuration
 			try
 			{
 				sPeriode = RecupPer();
-				// Only monthly (1), quarterly (3) and half-yearly (6) are accepted. Any other
-				// value, including a missing one, falls back to monthly.
-				if(sPeriode != "6" && sPeriode != "3" && sPeriode != "1")
-				{
-					sPeriode = "1";						
-				}
 				sSymbole = RecupSymb(sPeriode);
 				nPeriodicite = Convert.ToInt32(sPeriode);
 
@@ -117,7 +111,9 @@ namespace configuration
 		private string RecupPer()
 		{
 			string sPeriode = RecupVariableSetting("periode");
-			// Comme pour la liste des périodes, toute autre valeur, même absente, vaut mensuel.
+			// Only monthly (1), quarterly (3) and half-yearly (6) are accepted. Any other
+			// value, including a missing one, falls back to monthly, for the period list and
+			// for the month RenvoiPer computes from it.
 			if(sPeriode != "6" && sPeriode != "3" && sPeriode != "1")
 			{
 				sPeriode = "1";
