@@ -184,19 +184,19 @@ namespace tests
 			OSv.OConfCurr = OCnf;
 			OSv.MajParam("123456789.2008.1");
 			OSv.Initialise();
-			OSv.sSngCNAM = "CNAM";
+			OSv.sSgnCNAM = "CNAM";
 			string sIn = Installation.EcritFichier("sauv_in.txt", new string[] { "entrée" });
 			string sOut = Installation.EcritFichier("sauv_out.txt", new string[] { "sortie" });
 			OSv.CreaFicSignDatim(new string[] { sIn }, new string[] { sOut });
-			string sSignature = OSv.sSngDATIM;
+			string sSignature = OSv.sSgnDATIM;
 			csUnit.Assert.Equals(sSignature, File.ReadAllLines(OSv.sFicSIGDATIM)[0], "fichier de signature DATIM");
-			OSv.sSngCNAM = "AUTRE";
+			OSv.sSgnCNAM = "AUTRE";
 			OSv.CreaFicSignDatim(new string[] { sIn }, new string[] { sOut });
-			csUnit.Assert.False(sSignature == OSv.sSngDATIM, "la signature CNAM entre dans la signature DATIM");
-			OSv.sSngCNAM = "CNAM";
+			csUnit.Assert.False(sSignature == OSv.sSgnDATIM, "la signature CNAM entre dans la signature DATIM");
+			OSv.sSgnCNAM = "CNAM";
 			File.AppendAllText(sOut, "modifié");
 			OSv.CreaFicSignDatim(new string[] { sIn }, new string[] { sOut });
-			csUnit.Assert.False(sSignature == OSv.sSngDATIM, "un fichier sauvegardé modifié change la signature");
+			csUnit.Assert.False(sSignature == OSv.sSgnDATIM, "un fichier sauvegardé modifié change la signature");
 		}
 	}
 }

@@ -60,10 +60,10 @@ public class CEtape4
 	{
 	[DllImport("merge2b.dll",CallingConvention=CallingConvention.Cdecl)]
 	static extern int merge2b ([MarshalAs(UnmanagedType.LPStr)] string drep,
-		[MarshalAs(UnmanagedType.LPStr)] string ficrsfatemp, 
-		[MarshalAs(UnmanagedType.LPStr)] string ficrsfa);
+		[MarshalAs(UnmanagedType.LPStr)] string ficlsterrfact, 
+		[MarshalAs(UnmanagedType.LPStr)] string ficlstfact);
 
-	public bool lance_etape4 (string drep, string ficrsfatemp, string ficrsfa){
-		return merge2b (drep, ficrsfatemp, ficrsfa) == 0;
+	public bool lance_etape4 (string drep, string ficlsterrfact, string ficlstfact){
+		return merge2b (drep, ficlsterrfact, ficlstfact) == 0;
 		}
 	}

@@ -291,7 +291,7 @@ namespace ETAPESTT
 
 			sSgnCNAM = CalcCtlCNAM(OCnfCur);
 			OExpCurr.sSgnAppli = sSgnAPP;
-			OSvCurr.sSngCNAM = sSgnCNAM;
+			OSvCurr.sSgnCNAM = sSgnCNAM;
 
 			// The duplicate-log files are registered with keepFile set to false, so Dispose
 			// deletes them.
@@ -642,7 +642,7 @@ namespace ETAPESTT
 			}
 			finally
 			{
-				((System.ComponentModel.MarshalByValueComponent)dt).Dispose();
+				dt.Dispose();
 				sw.Close();
 			}
 		}
@@ -735,7 +735,7 @@ namespace ETAPESTT
 		public long CreaFicEpur(string sFicEntree, out string sFicSortie, string sParam)
 		{
 			long lCptDefauts=0, lIndNbLi=0, lIndTotLi=0;
-			int iLgMax=0, iLgMin=0;
+			int iLgMin=0, iLgMax=0;
 			string lstDefauts="", sFicRes="";
 			sFicSortie = OCnfCur.sDirWks + @"\temp\";
 			Any2ansi ECR = new Any2ansi();
@@ -746,31 +746,28 @@ namespace ETAPESTT
 					// Nom des fichiers
 					sFicRes = sFicSortie + "rss.txt";
 					lstDefauts= OCnfCur.sDirLog + "\\LignesErr.log.txt";
-					iLgMax = 143;
-					// iLgMax and iLgMin are passed to any2ansi in this order. For RSS the first
-					// value is smaller than the second (143 and 4301), and the RSF values follow
-					// the same pattern.
-					iLgMin = 4301;
+					iLgMin = 143;
+					iLgMax = 4301;
 					break;
 				case "UM":
 					// Nom des fichiers
 					sFicRes = sFicSortie + NomFicTt() + ".um.import.txt";
 					lstDefauts= OCnfCur.sDirLog + "\\LignesErrUm.log.txt";
-					iLgMax = 17;
 					iLgMin = 17;
+					iLgMax = 17;
 					break;
 				case "RSF":
 					// Nom des fichiers
 					sFicRes = sFicSortie + "rsf.txt";
 					lstDefauts= OCnfCur.sDirLog + "\\LignesErrFact.log.txt";
-					iLgMax = 10;
-					iLgMin = 200;					
+					iLgMin = 10;
+					iLgMax = 200;					
 					break;
 			}
 			try
 			{
 				FileInfo ModeleCur = new FileInfo(sFicEntree);
-				ECR.any2ansi(ModeleCur.FullName, sFicRes, lstDefauts, true, iLgMax, iLgMin, ref lIndTotLi, ref lIndNbLi, ref lCptDefauts);
+				ECR.any2ansi(ModeleCur.FullName, sFicRes, lstDefauts, true, iLgMin, iLgMax, ref lIndTotLi, ref lIndNbLi, ref lCptDefauts);
 			}
 			catch {	}
 			sFicSortie = sFicRes;
@@ -1061,10 +1058,10 @@ namespace ETAPESTT
 			}
 		}
 
-		private void CompListFact(string sFicLctFactEnt, string sFicLstFactSor)
+		private void CompListFact(string sFicLstFactEnt, string sFicLstFactSor)
 		{
 			StreamWriter swCur = new StreamWriter(sFicLstFactSor, false, Encoding.Default);
-			StreamReader srCur = new StreamReader(sFicLctFactEnt, Encoding.Default);
+			StreamReader srCur = new StreamReader(sFicLstFactEnt, Encoding.Default);
 			string[] sTabNom = NomFicTt().Split(new char[] {'.'});
 			StringBuilder sbCur = new StringBuilder("");
 			sbCur.Append(srCur.ReadLine());
@@ -1075,7 +1072,7 @@ namespace ETAPESTT
 				// Each line is prefixed with FINESS, year and period. The period is padded to 2
 				// digits, so a period of "3" becomes "03". This needs NomFicTt to return at least
 				// three dot-separated parts.
-				swCur.WriteLine("{0}{1}{2}{3}", sTabNom[0].ToString(), sTabNom[1].ToString(), sTabNom[2].ToString().PadLeft(2,'0'), sbCur.ToString());
+				swCur.WriteLine("{0}{1}{2}{3}", sTabNom[0], sTabNom[1], sTabNom[2].PadLeft(2,'0'), sbCur.ToString());
 				sbCur.Remove(0, sbCur.Length);
 				sbCur.Append(srCur.ReadLine());
 			}
@@ -1365,7 +1362,7 @@ namespace ETAPESTT
 				// Création signature DATIM et remplissage champ sSgnDATIM de OSvCurr
 				OSvCurr.CreaFicSignDatim(Directory.GetFiles(OCnfCur.sDirSauvIn), Directory.GetFiles(OCnfCur.sDirSauvOut));
 
-				sSgnDATIM = OSvCurr.sSngDATIM;
+				sSgnDATIM = OSvCurr.sSgnDATIM;
 			}
 			catch (Exception e)
 			{
@@ -1393,13 +1390,13 @@ namespace ETAPESTT
 		// Controle et Création des Zips nécessaires.
 		private void CreaZip()
 		{
-			string[] sList, span = {"*.ano", "*.ium", "*.rsa", "*.ctl", "*.rsfa"};
+			string[] sList, sMotifs = {"*.ano", "*.ium", "*.rsa", "*.ctl", "*.rsfa"};
 			try
 			{
 				// Récupération des fichiers en sortie
 				OExpCurr.sSgnDATIM = sSgnDATIM;
 
-				foreach (string spattern in span)
+				foreach (string spattern in sMotifs)
 				{	
 					// For each pattern, only the first matching file is exported. Any further
 					// files of the same type are left out of the archive.

@@ -21,8 +21,8 @@ namespace sauvegarde
 		// Fichiers en attente : dossier de destination et fichier à y recopier
 		ArrayList LstAttente = new ArrayList();
 		string NomSauv = String.Empty;
-		string SngCNAM = String.Empty;
-		string SngDATIM = String.Empty;
+		string SgnCNAM = String.Empty;
+		string SgnDATIM = String.Empty;
 		string FicSIGDATIM = String.Empty;
 
 		public OSauvegarde()
@@ -42,23 +42,23 @@ namespace sauvegarde
 			}
 		}
 
-		public string sSngCNAM
+		public string sSgnCNAM
 		{
 			get
 			{
-				return SngCNAM;
+				return SgnCNAM;
 			}
 			set
 			{
-				SngCNAM = value;
+				SgnCNAM = value;
 			}
 		}
 
-		public string sSngDATIM
+		public string sSgnDATIM
 		{
 			get
 			{
-				return SngDATIM;
+				return SgnDATIM;
 			}
 		}
 
@@ -84,7 +84,7 @@ namespace sauvegarde
 		public void Initialise()
 		{
 			LstAttente.Clear();
-			SngDATIM = String.Empty;
+			SgnDATIM = String.Empty;
 			FicSIGDATIM = String.Empty;
 		}
 
@@ -135,12 +135,12 @@ namespace sauvegarde
 			FicSIGDATIM = OConfCurr.sDirSauvOut + "\\" + NomSauv + ".datim";
 			StreamWriter swSign = new StreamWriter(FicSIGDATIM, false, Encoding.Default);
 			swSign.WriteLine(ControlIntegrite.CalculVersion(sList));
-			swSign.WriteLine(SngCNAM);
+			swSign.WriteLine(SgnCNAM);
 			swSign.Close();
-			SngDATIM = ControlIntegrite.CalculHashFile(FicSIGDATIM);
+			SgnDATIM = ControlIntegrite.CalculHashFile(FicSIGDATIM);
 
 			swSign = new StreamWriter(FicSIGDATIM, false, Encoding.Default);
-			swSign.WriteLine(SngDATIM);
+			swSign.WriteLine(SgnDATIM);
 			swSign.Close();
 		}
 
