@@ -147,7 +147,7 @@ namespace ETAPESTT
             }
 
             // appel de la transformation du fichier en entrée vers une table ACCESS
-            if (!CreaFicCvs(sNomFic, sNomFicUM))
+            if (!CreaFicCsv(sNomFic, sNomFicUM))
             {
                 return false;
             }
@@ -160,7 +160,7 @@ namespace ETAPESTT
             return true;
         }
 
-        public bool CreaFicCvs(string sNomFic, String sNomFicUM)
+        public bool CreaFicCsv(string sNomFic, String sNomFicUM)
         {
             AnyToCvs OCvt = new AnyToCvs();
 
@@ -345,19 +345,19 @@ namespace ETAPESTT
             IniTableWks("INSERT INTO UM_TYP_WKS(UM,TYPUM,NBLITS,DATEFFET) SELECT UM,TYPUM,NBLITS,DATEFFET FROM UM_TYP");
             
             // repérage des lignes qui n'ont pas en typum une valeur relative à l'annexe III
-            VerifTypImport(sFicLogImport, ref iNbOK);
+            VerifTypImport(sFicLogImport, ref iNbKO);
             // repérage des lignes qui n'ont pas en NBLITS un type numerique
-            VerifNbLitsImport(sFicLogImport, sNomTtLog, ref iNbOK);
+            VerifNbLitsImport(sFicLogImport, sNomTtLog, ref iNbKO);
             // repérage des lignes qui n'ont pas en DATEFFET un type  date
-            VerifDateImport(sFicLogImport, sNomTtLog, ref iNbOK);
+            VerifDateImport(sFicLogImport, sNomTtLog, ref iNbKO);
             // Verification des doublons
-            VerifDoub(sFicLogImport, ref iNbOK);
+            VerifDoub(sFicLogImport, ref iNbKO);
 
             // verification qu'il existe une table potentiellement valide
-            bContinue = VerifTabValid("UM_TYP", ref iNbKO);
+            bContinue = VerifTabValid("UM_TYP", ref iNbOK);
 
             // création du fichier de log
-            CreaFicLog(iNbKO, iNbOK);
+            CreaFicLog(iNbOK, iNbKO);
 
             return bContinue;
         }
@@ -714,16 +714,16 @@ namespace ETAPESTT
         // permet de renvoyer la table de résultat pour le datagrid
         public DataTable RecupDtGridEnrgtFIC()
         {
-            DataTable rrTabFin = new DataTable();
+            DataTable dtFin = new DataTable();
 
-            rrTabFin = RecupTabFinFic();
+            dtFin = RecupTabFinFic();
 
-            if (rrTabFin == null)
+            if (dtFin == null)
             {
                 return new DataTable();
             }
 
-            return rrTabFin;
+            return dtFin;
         }
 
         /// <summary>
@@ -840,15 +840,15 @@ namespace ETAPESTT
         {
             for (int i = 0; i < dtEntree.Rows.Count; i++)
             {
-                DataRow drCuur = dtEntree.Rows[i];
+                DataRow drCur = dtEntree.Rows[i];
                 // Empty dates stay empty; dates that do not parse become "" through RenvoiDate10.
-                if (drCuur["DATEFFET"].ToString().Trim() != "")
+                if (drCur["DATEFFET"].ToString().Trim() != "")
                 {
-                    drCuur["DATEFFET"] = RenvoiDate10(drCuur["DATEFFET"].ToString().Trim());
+                    drCur["DATEFFET"] = RenvoiDate10(drCur["DATEFFET"].ToString().Trim());
                 }
                 else
                 {
-                    drCuur["DATEFFET"] = "";
+                    drCur["DATEFFET"] = "";
                 }
             }
 
@@ -909,16 +909,14 @@ namespace ETAPESTT
                 if (sDateDonnee8.Length == 8)
                 {
                     sDate = new string[3] { sDateDonnee8.Substring(0, 2), sDateDonnee8.Substring(2, 2), sDateDonnee8.Substring(4, 4) };
-                    DateTime dtTestDate = new DateTime(Convert.ToInt32(sDate[2]), Convert.ToInt32(sDate[1]), Convert.ToInt32(sDate[0]));
-                    return dtTestDate;
+                    return new DateTime(Convert.ToInt32(sDate[2]), Convert.ToInt32(sDate[1]), Convert.ToInt32(sDate[0]));
                 }
             }
             catch
             {
                 // Every failure gives default(DateTime), so a caller cannot tell a bad date from
                 // 01/01/0001.
-                DateTime dtTestDateErr = default(DateTime);
-                return dtTestDateErr;
+                return default(DateTime);
             }
 
             return default(DateTime);
@@ -932,8 +930,7 @@ namespace ETAPESTT
         public bool ValidDate(string sDate)
         {
             EtapTrait OTrait = new EtapTrait();
-            string sCurNomFic = NomFicTt();
-            string[] sValComSup = sCurNomFic.Split('.');
+            string[] sValComSup = NomFicTt().Split('.');
             int iAnnee = Convert.ToInt32(sValComSup[1]);
 
             if (!IsDateCorrect(sDate) ||
@@ -995,12 +992,12 @@ namespace ETAPESTT
 
         public DataTable RenvoiTabRef()
         {
-            DataTable drTab = new DataTable();
+            DataTable dtRef = new DataTable();
 
-            drTab = OConn.doREQ_SEL_DT("SELECT * FROM REFTYP", "TMP");
+            dtRef = OConn.doREQ_SEL_DT("SELECT * FROM REFTYP", "TMP");
             // REFTYP is topped up only when it holds exactly 18 rows; at any other count nothing
             // is added, and repeated calls never insert twice.
-            if (drTab.Rows.Count == 18)
+            if (dtRef.Rows.Count == 18)
             {
                 OConn.doREQ_ACT("INSERT INTO REFTYP(TYPUM,LIBTYP) VALUES(\"09\",\"09 - Classement ex-OQN soins pariculièrement coûteux (SRA)\")");
                 OConn.doREQ_ACT("INSERT INTO REFTYP(TYPUM,LIBTYP) VALUES(\"10\",\"10 - Classement ex-OQN surveillance continue (SSC)\")");
@@ -1018,20 +1015,20 @@ namespace ETAPESTT
         // renvoi de la table de resultat de l'importation du fichier UM
         public DataTable RenvoiTabImport()
         {
-            DataTable dtTypErr = new DataTable("ENGT_TEMP");
+            DataTable dtImport = new DataTable("ENGT_TEMP");
 
             try
             {
-                dtTypErr = OConn.doREQ_SEL_DT("SELECT IUM.UM, REFTYP.LIBTYP, IUM.NBLITS, IUM.DATEFFET " +
+                dtImport = OConn.doREQ_SEL_DT("SELECT IUM.UM, REFTYP.LIBTYP, IUM.NBLITS, IUM.DATEFFET " +
                     "FROM IUM, REFTYP WHERE IUM.TYPUM=REFTYP.TYPUM " +
                     "AND IUM.TYPUM <> '00' AND IUM.UM IN (SELECT DISTINCT(UM) FROM TAB_EFFRUM)", "ENGT_TEMP");
             }
             catch
             {
-                dtTypErr.Dispose();
+                dtImport.Dispose();
                 return null;
             }
-            return dtTypErr;
+            return dtImport;
         }
 
         /// <summary>
@@ -1202,19 +1199,19 @@ namespace ETAPESTT
         /// </remarks>
         public bool UmExhaustif(OleDbConnection oldbcCurr, TraitUM OTrait)
         {
-            DataTable dtUMExh = new DataTable();
+            DataTable dtUMManquantes = new DataTable();
             int iNbRec = 0;
 
-            dtUMExh = OConn.doREQ_SEL_DT("SELECT UM FROM TAB_EFFRUM WHERE UM NOT IN " +
+            dtUMManquantes = OConn.doREQ_SEL_DT("SELECT UM FROM TAB_EFFRUM WHERE UM NOT IN " +
                 "(SELECT DISTINCT (UM) FROM SRC_DATAGRID)", "TEMP");
 
-            iNbRec = dtUMExh.Rows.Count;
+            iNbRec = dtUMManquantes.Rows.Count;
 
             // Recapitulatif must run first: the XML file reads SRC_DATAGRID_TEMP, which it
             // rebuilds.
             Recapitulatif(oldbcCurr);
             // Creation fichier Récap xml
-            CreaFicRecapXml(OTrait, dtUMExh, oldbcCurr);
+            CreaFicRecapXml(OTrait, dtUMManquantes, oldbcCurr);
 
             if (iNbRec != 0)
             {
@@ -1225,12 +1222,12 @@ namespace ETAPESTT
                     "Avertissement", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 
                 AfficheRecap();
-                dtUMExh.Dispose();
+                dtUMManquantes.Dispose();
                 return false;
             }
 
             AfficheRecap();
-            dtUMExh.Dispose();
+            dtUMManquantes.Dispose();
             return true;
         }
 
@@ -1249,8 +1246,7 @@ namespace ETAPESTT
             string sDateEnCours = "";
             string sDateEnCoursOrig = "";
 
-            string sCurNomFic = NomFicTt();
-            string[] sValComSup = sCurNomFic.Split('.');
+            string[] sValComSup = NomFicTt().Split('.');
             int iAnnee = Convert.ToInt32(sValComSup[1]);
             // Initialisation de la table de récapitulatif
             OConn.doREQ_ACT("DROP TABLE SRC_DATAGRID_TEMP");
@@ -1332,9 +1328,9 @@ namespace ETAPESTT
         /// Permet de créer un fichier xml de récapitulatif des tables datagrid temp et des umExhastive
         /// </summary>
         /// <param name="OTrait">Traitement contenant le nom du fichier xml de recapitulatif</param>
-        /// <param name="dtUMExh">Table des UM exhaustives</param>
+        /// <param name="dtUMManquantes">Table des UM manquantes</param>
         /// <param name="oledbCurr">Objet de connexion</param>
-        private void CreaFicRecapXml(TraitUM OTrait, DataTable dtUMExh, OleDbConnection oledbCurr)
+        private void CreaFicRecapXml(TraitUM OTrait, DataTable dtUMManquantes, OleDbConnection oledbCurr)
         {
             FileInfo LeFichierXml = new FileInfo(OTrait.sFicRecapXml);
             StreamWriter OLeStrXml = new StreamWriter(LeFichierXml.FullName, false, Encoding.Default);
@@ -1343,9 +1339,9 @@ namespace ETAPESTT
             OLeStrXml.WriteLine("<?xml:stylesheet href=" + '"' + "module_recap.xsl" + '"' + " type=" + '"' + "text/xsl" + '"' + "?>");
             OLeStrXml.Write("<RECAPITULATIF>");
             OLeStrXml.Write(RenvoiDsRecap(oledbCurr,"TABLE").GetXml());
-            // dtUMExh.DataSet must not be null here, which depends on doREQ_SEL_DT placing the
+            // dtUMManquantes.DataSet must not be null here, which depends on doREQ_SEL_DT placing the
             // table in a DataSet.
-            OLeStrXml.Write(dtUMExh.DataSet.GetXml());
+            OLeStrXml.Write(dtUMManquantes.DataSet.GetXml());
             OLeStrXml.Write("</RECAPITULATIF>");
             OLeStrXml.Close();
 
@@ -1358,19 +1354,19 @@ namespace ETAPESTT
         /// <returns></returns>
         private DataSet RenvoiDsRecap(OleDbConnection oledbcCurr, string sNomTable)
         {
-            OleDbDataAdapter myCommand = new OleDbDataAdapter("SELECT * FROM SRC_DATAGRID_TEMP " +
+            OleDbDataAdapter OAdaptRecap = new OleDbDataAdapter("SELECT * FROM SRC_DATAGRID_TEMP " +
                 "ORDER BY UM,MID(DATEDEBUT,7,4) + MID(DATEDEBUT,4,2) + MID(DATEDEBUT,1,2)",
                 oledbcCurr);
 
             DataSet myDataSet = new DataSet("UM_RECAP");
             try
             {
-                myCommand.Fill(myDataSet, sNomTable);
+                OAdaptRecap.Fill(myDataSet, sNomTable);
                 return myDataSet;
             }
             finally
             {
-                myCommand.Dispose();
+                OAdaptRecap.Dispose();
             }
 
         }
@@ -1383,8 +1379,8 @@ namespace ETAPESTT
             if (fiResultat.Exists)
             {
                 // Affichage du récapitulatif final
-                Process lanceBLO = Process.Start("Iexplore.exe", fiResultat.FullName);
-                lanceBLO.WaitForExit();
+                Process OProcRecap = Process.Start("Iexplore.exe", fiResultat.FullName);
+                OProcRecap.WaitForExit();
             }
         }
 
@@ -1419,7 +1415,7 @@ namespace ETAPESTT
                 drUMNonSaisie["NBLITS"] = "";
                 // New rows get 1 January of the processing year read from the ini file, with the
                 // "Autre" label, as the grid's pre-filled defaults.
-                drUMNonSaisie["DATEFFET"] = "01/01/" + sCurNomFic.Split('.').GetValue(1).ToString();
+                drUMNonSaisie["DATEFFET"] = "01/01/" + sCurNomFic.Split('.')[1];
                 
                 dtDataGrid.Rows.Add(drUMNonSaisie);
             }
@@ -1444,7 +1440,7 @@ namespace ETAPESTT
             DataTable dtTRTTemp = new DataTable();
 
             // initialisation d'une chaine de 17 characteres
-            StringBuilder value = new StringBuilder("                 ");
+            StringBuilder sbLigne = new StringBuilder("                 ");
 
             // Creation du fichier ium.res.txt
             // Ouverture ium.res.txt en ecriture
@@ -1463,17 +1459,17 @@ namespace ETAPESTT
                 {
                     // StringBuilder.Replace with a range only replaces where the old text occurs
                     // in that range, so each field is written only while its slot is still blank.
-                    value.Replace("    ", dtTRTTemp.Rows[i]["UM"].ToString().PadRight(4), 0, 4);
+                    sbLigne.Replace("    ", dtTRTTemp.Rows[i]["UM"].ToString().PadRight(4), 0, 4);
                     // vu que c'est la valeur par défaut on remplace pas
                     if (dtTRTTemp.Rows[i]["LIBTYP"].ToString() != "99")
                     {
-                        value.Replace("  ", dtTRTTemp.Rows[i]["LIBTYP"].ToString(), 4, 2);
+                        sbLigne.Replace("  ", dtTRTTemp.Rows[i]["LIBTYP"].ToString(), 4, 2);
                     }
 
                     // date de début si renseignée
                     if (dtTRTTemp.Rows[i]["DATEDEBUT"].ToString().Trim() != "")
                     {
-                        value.Replace("        ", dtTRTTemp.Rows[i]["DATEDEBUT"].ToString(), 6, 8);
+                        sbLigne.Replace("        ", dtTRTTemp.Rows[i]["DATEDEBUT"].ToString(), 6, 8);
                     }
                     // nombre de lits de l'UM
 
@@ -1481,14 +1477,14 @@ namespace ETAPESTT
                     {
                         // Bed counts are zero-padded to three digits, e.g. "7" gives "007"; blanks
                         // leave spaces.
-                        value.Replace("   ", dtTRTTemp.Rows[i]["NBLITS"].ToString().PadLeft(3, '0'), 14, 3);
+                        sbLigne.Replace("   ", dtTRTTemp.Rows[i]["NBLITS"].ToString().PadLeft(3, '0'), 14, 3);
                     }
 
-                    StrFicOrig.WriteLine(value.ToString());
+                    StrFicOrig.WriteLine(sbLigne.ToString());
                     // The buffer is reset to 17 spaces after each line; if a row throws before
                     // this, the next row starts from that row's part-filled text.
-                    value.Remove(0, value.Length);
-                    value.Append("                 ");
+                    sbLigne.Remove(0, sbLigne.Length);
+                    sbLigne.Append("                 ");
                 }
                 catch (Exception exErr)
                 {
@@ -1565,12 +1561,12 @@ namespace ETAPESTT
         /// <returns>True or false</returns>
         public bool VerifDonneeUmRempli(DataTable dtTable)
         {
-            int iRemplies = LignesNonRemplies(dtTable);
+            int iNonRemplies = LignesNonRemplies(dtTable);
 
-            if (iRemplies != 0)
+            if (iNonRemplies != 0)
             {
                 MessageBox.Show("RESULTATS NON VALIDES" + '\n' +
-                    "Il reste " + iRemplies + " UM non renseignée(s), veuillez compléter",
+                    "Il reste " + iNonRemplies + " UM non renseignée(s), veuillez compléter",
                     "Avertissement", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 
                 return false;
@@ -1602,10 +1598,7 @@ namespace ETAPESTT
         /// <returns></returns>
         public DataTable ModifTabDef(DataTable dtEntree)
         {
-            DataTable dtRESTemp = new DataTable();
-
-            dtRESTemp = ModifTabDefLib(dtEntree, "LIBTYP");
-            return ModifTabDefDate(dtRESTemp, "DATEFFET");
+            return ModifTabDefDate(ModifTabDefLib(dtEntree, "LIBTYP"), "DATEFFET");
         }
 
         /// <summary>
@@ -1618,10 +1611,10 @@ namespace ETAPESTT
         {
             for (int i = 0; i < dtEntree.Rows.Count; i++)
             {
-                DataRow drCuur = dtEntree.Rows[i];
+                DataRow drCur = dtEntree.Rows[i];
                 // RenvoiDate8 needs exactly 10 characters split on '/' or '-'; any other value
                 // becomes an empty string.
-                drCuur[sNomChampDate] = RenvoiDate8(drCuur[sNomChampDate].ToString().Trim());
+                drCur[sNomChampDate] = RenvoiDate8(drCur[sNomChampDate].ToString().Trim());
             }
 
             return dtEntree;
@@ -1641,15 +1634,15 @@ namespace ETAPESTT
 
             for (int i = 0; i < dtEntree.Rows.Count; i++)
             {
-                DataRow drCuur = dtEntree.Rows[i];
+                DataRow drCur = dtEntree.Rows[i];
                 for (int j = 0; j < dtRESTemp.Rows.Count; j++)
                 {
                     DataRow drRef = dtRESTemp.Rows[j];
                     // Match is on the trimmed label; a label with no match in REFTYP is left as is
                     // and so is exported as text.
-                    if (drCuur[sNomChampTypAutorisation].ToString().Trim() == drRef["LIBTYP"].ToString().Trim())
+                    if (drCur[sNomChampTypAutorisation].ToString().Trim() == drRef["LIBTYP"].ToString().Trim())
                     {
-                        drCuur[sNomChampTypAutorisation] = drRef["TYPUM"].ToString().Trim();
+                        drCur[sNomChampTypAutorisation] = drRef["TYPUM"].ToString().Trim();
                     }
                 }
             }
@@ -1665,7 +1658,7 @@ namespace ETAPESTT
         /// <returns>Renvoie un entier relatif au nombre de lignes non renseignées</returns>
         public int LignesNonRemplies(DataTable dtEntree)
         {
-            int iRemplies = 0;
+            int iNonRemplies = 0;
 
             for (int i = 0; i < dtEntree.Rows.Count; i++)
             {
@@ -1673,11 +1666,11 @@ namespace ETAPESTT
                 if (dtEntree.Rows[i]["DATEFFET"].ToString().Trim() == "" ||
                     dtEntree.Rows[i]["LIBTYP"].ToString().Trim() == "")
                 {
-                    iRemplies++;
+                    iNonRemplies++;
                 }
             }
 
-            return iRemplies;
+            return iNonRemplies;
         }
 
         /// <summary>
@@ -1691,9 +1684,9 @@ namespace ETAPESTT
             // Insertion du data dans le dataGrid
             FileInfo LeFicDef = new FileInfo(FicUM);
 
-            CreaFicCvsDef( dtEntree, FicUM);
+            CreaFicCsvDef( dtEntree, FicUM);
             // Import into LISTE_UM reads the schema.ini section named after this file, which is
-            // why CreaFicCvsDef writes the section.
+            // why CreaFicCsvDef writes the section.
             OConn.ImporterFichier(LeFicDef.FullName, "LISTE_UM", iACCESS);
 
             // suppresion du fichier
@@ -1707,11 +1700,11 @@ namespace ETAPESTT
         /// <remarks>
         /// Besoin pour l'importation d'un fichier schema car ciels n'lis pas les runs d'espaces puor éclater les champs
         /// </remarks>
-        public void CreaFicCvsDef(DataTable dtEntree, string sFicEntree)
+        public void CreaFicCsvDef(DataTable dtEntree, string sFicSortie)
         {
-            StreamWriter OStrUMDef = new StreamWriter(sFicEntree, false, Encoding.Default);
+            StreamWriter OStrUMDef = new StreamWriter(sFicSortie, false, Encoding.Default);
 
-            FileInfo OFicInfo = new FileInfo(sFicEntree);
+            FileInfo OFicInfo = new FileInfo(sFicSortie);
 
             for (int i = 0; i < dtEntree.Rows.Count; i++)
             {
@@ -1808,13 +1801,13 @@ namespace ETAPESTT
         public string NomFicTt()
         {
             IniFile OFicIni = new IniFile(OCnfCur.sFicIni);
-            string sFichierTt = OFicIni.IniReadValue("Param", "Finess");
+            string sFinessTt = OFicIni.IniReadValue("Param", "Finess");
             string sPeriodeTt = OFicIni.IniReadValue("Param", "PeriodeTri");
             string sAnneeTt = OFicIni.IniReadValue("Param", "Annee");
 
             // Builds "finess.annee.periode", which callers split on '.' and read at index 1 for
             // the year, so a finess containing '.' breaks them.
-            return sFichierTt + "." + sAnneeTt + "." + sPeriodeTt;
+            return sFinessTt + "." + sAnneeTt + "." + sPeriodeTt;
         }
     }
 }

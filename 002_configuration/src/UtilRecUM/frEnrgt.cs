@@ -427,10 +427,10 @@ namespace UtilRecUM
 
 		private void frEnrgt_Load(object sender, System.EventArgs e)
 		{
-			DataTable dtSplash=new DataTable();
-			dtSplash=(DataTable)(this.dataGrid1.DataSource);
+			DataTable dtDgrid=new DataTable();
+			dtDgrid=(DataTable)(this.dataGrid1.DataSource);
 			// En mode MOD, une grille vide vient d'une table des UM pas encore créée
-			if(dtSplash==null || (this.sModDem=="MOD" && dtSplash.Rows.Count==0))
+			if(dtDgrid==null || (this.sModDem=="MOD" && dtDgrid.Rows.Count==0))
 			{
 				if(this.sModDem=="MAJ")
 					MessageBox.Show("Le fichier source est fichier, veuillez modifier votre fichier","Avertissement",MessageBoxButtons.OK,MessageBoxIcon.Warning);
@@ -440,10 +440,10 @@ namespace UtilRecUM
 				this.Close();
 				return;
 			}
-			this.SynchronisationBase(this.OTraitCurr.CompUmNonSaisies(dtSplash)
+			this.SynchronisationBase(this.OTraitCurr.CompUmNonSaisies(dtDgrid)
 				,this.oledbaDatagrid);
 			this.dataGrid1.DataSource=this.RefreshDgrid();
-			dtSplash.Dispose();
+			dtDgrid.Dispose();
 			this.Text="Renseignements des données sur les unités médicales";
 		}
 
@@ -452,14 +452,14 @@ namespace UtilRecUM
 			DataRow rowCurr;
 			ETAPESTT.TraitUM otrCurr=new ETAPESTT.TraitUM();
 			int i;
-			DataTable dtSplash=new DataTable();
+			DataTable dtDgrid=new DataTable();
 			i=this.dataGrid1.CurrentRowIndex;
 			try
 			{
-				dtSplash=(DataTable)(this.dataGrid1.DataSource);
+				dtDgrid=(DataTable)(this.dataGrid1.DataSource);
 				if (i<0)
 					i=0;
-				rowCurr=dtSplash.Rows[i];
+				rowCurr=dtDgrid.Rows[i];
 				if(rowCurr!=null)
 				{
 					this.cbChoixUM.Text=System.Convert.ToString(rowCurr["UM"]);
@@ -472,7 +472,7 @@ namespace UtilRecUM
 			{}
 			finally
 			{
-				dtSplash.Dispose();
+				dtDgrid.Dispose();
 			}
 		}
 
@@ -524,7 +524,7 @@ namespace UtilRecUM
 			dtDgrid=(DataTable)(this.dataGrid1.DataSource);
 			try
 			{
-				int iRow=(int)(this.dataGrid1.CurrentRowIndex);
+				int iRow=this.dataGrid1.CurrentRowIndex;
 				if (iRow<0)
 				{
 					MessageBox.Show("Aucun enregistrement n'est séléctionné","Information",MessageBoxButtons.OK,MessageBoxIcon.Information);
@@ -613,7 +613,7 @@ namespace UtilRecUM
 		{
 			DataTable dtDgrid=new DataTable();
 			dtDgrid=(DataTable)(this.dataGrid1.DataSource);
-			int i=(int)(this.dataGrid1.CurrentRowIndex);
+			int i=this.dataGrid1.CurrentRowIndex;
 			if (i<0)
 				MessageBox.Show("Aucun enregistrement séléctionné","Information",MessageBoxButtons.OK,MessageBoxIcon.Information);
 			else
@@ -633,8 +633,8 @@ namespace UtilRecUM
 			
 			try
 			{
-				int iIndex=(int)(this.AllerUMChoisi(sAvant));
-				this.dataGrid1.CurrentRowIndex=(int)(iIndex);
+				int iIndex=this.AllerUMChoisi(sAvant);
+				this.dataGrid1.CurrentRowIndex=iIndex;
 				this.dataGrid1.Select(iIndex);
 			}
 			catch(IndexOutOfRangeException)

@@ -1,6 +1,6 @@
 // Stand-in (remplaçant) de l'outil de découpage « any2cvs » (classe any2cvs.AnyToCvs de any2csv.dll).
 // Ce n'est pas le produit réel : ce code est écrit d'après le seul besoin de l'appelant
-// (TraitUM.CreaFicCvs, puis TraitUM.CreaTabIni qui importe le résultat par BDLib.ImporterFichier).
+// (TraitUM.CreaFicCsv, puis TraitUM.CreaTabIni qui importe le résultat par BDLib.ImporterFichier).
 // Ce qu'il fait :
 //  - lit le fichier de format .fmt (XML de FileTransformer.OutilsTransformation : éléments
 //    <champ type="recopie" libelle="NOM" pos_source="p" long_source="n" .../>, positions à partir de 1,
