@@ -15,7 +15,7 @@ namespace tests
 		public void AucunRapportAvantTraitement()
 		{
 			traitement.frTraitement OFr = Poste.Ouvre(null, null, null);
-			string[] tMenus = new string[] { "mnCRGenrsap_Click", "mniDblSej_Click", "mnDiffGrp_Click", "mnContFact_Click", "mnErrFatc_Click", "mnErrCouplage_Click", "mniValo_Click" };
+			string[] tMenus = new string[] { "mnCRGenrsap_Click", "mniDblSej_Click", "mnDiffGrp_Click", "mnContFact_Click", "mnErrFact_Click", "mnErrCouplage_Click", "mniValo_Click" };
 			foreach (string sMenu in tMenus)
 			{
 				using (Repondeur ORep = new Repondeur())

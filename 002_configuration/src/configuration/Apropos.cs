@@ -283,23 +283,23 @@ namespace configuration
 		private void InitializeMyLinkLabel()
 		{
 			string mailTo = ""; 
-			string changement = "", changement2 = "";
+			string sAdresseInfo = "", sAdressePMSI = "";
 
             try
 			{
 				// Each setting comes from the application config file. A missing key gives null,
 				// and the Links.Add and Text calls below then act on that null.
 				mailTo = OGestCurr.RecupVariableSetting("mail_support");
-				changement =  OGestCurr.RecupVariableSetting("adresse_info");
-				changement2 =  OGestCurr.RecupVariableSetting("adresse_quatevia_PMSI");
+				sAdresseInfo =  OGestCurr.RecupVariableSetting("adresse_info");
+				sAdressePMSI =  OGestCurr.RecupVariableSetting("adresse_quatevia_PMSI");
 				// Each link covers the whole label text. Its LinkData is the target that
 				// Process.Start opens when the link is clicked.
-				lkSite.Links.Add(0, lkSite.Text.Length, changement2);
+				lkSite.Links.Add(0, lkSite.Text.Length, sAdressePMSI);
 				lkSupport.Text = mailTo;
 				// The "mailto:" prefix lets Process.Start open the default mail client instead of
 				// a browser.
 				lkSupport.Links.Add(0,lkSupport.Text.Length,"mailto:" + mailTo);
-				lkDemo.Links.Add(0,lkDemo.Text.Length,changement);
+				lkDemo.Links.Add(0,lkDemo.Text.Length,sAdresseInfo);
 			}
 			catch(Exception except)
 			{

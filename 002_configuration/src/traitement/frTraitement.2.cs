@@ -47,13 +47,13 @@ namespace Traitement
         StatusBar sbProg;
         StatusBarPanel sbEtape;
         Button btExp;
-        MenuItem menuItem1;
-        MenuItem menuItem2;
+        MenuItem mnAide;
+        MenuItem mnApropos;
         TextBox ztPathFact;
 	    Button btPathFact;
 	    Label lbPathFact;
         MenuItem mnCRGenrsap;
-        MenuItem mnErrFatc;
+        MenuItem mnErrFact;
         MenuItem mnErrCouplage;
         MenuItem mnParam;
 	    MenuItem mnPeriode;
@@ -120,14 +120,14 @@ namespace Traitement
 			this.mnVisu = new System.Windows.Forms.MenuItem();
             this.mnCRGenrsap = new System.Windows.Forms.MenuItem();
             this.mnDiffGrp = new System.Windows.Forms.MenuItem();
-            this.mnErrFatc = new System.Windows.Forms.MenuItem();
+            this.mnErrFact = new System.Windows.Forms.MenuItem();
             this.mnErrCouplage = new System.Windows.Forms.MenuItem();
             this.mniUM = new System.Windows.Forms.MenuItem();
             this.mnImpUm = new System.Windows.Forms.MenuItem();
             this.mnParam = new System.Windows.Forms.MenuItem();
             this.mnPeriode = new System.Windows.Forms.MenuItem();
-            this.menuItem1 = new System.Windows.Forms.MenuItem();
-            this.menuItem2 = new System.Windows.Forms.MenuItem();
+            this.mnAide = new System.Windows.Forms.MenuItem();
+            this.mnApropos = new System.Windows.Forms.MenuItem();
             this.mnManuel = new System.Windows.Forms.MenuItem();
             this.ztPathRss = new System.Windows.Forms.TextBox();
             this.ztPathFact = new System.Windows.Forms.TextBox();
@@ -164,7 +164,7 @@ namespace Traitement
             this.mnNouvTrait.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
             this.mnVisu,
             this.mnParam,
-            this.menuItem1});
+            this.mnAide});
             // 
             // mnVisu
             // 
@@ -173,7 +173,7 @@ namespace Traitement
             this.mnCRGenrsap,
             this.mnDiffGrp,
             this.mnContFact,
-            this.mnErrFatc,
+            this.mnErrFact,
             this.mnErrCouplage,
             this.mniUM,
             this.mnImpUm});
@@ -191,11 +191,11 @@ namespace Traitement
             this.mnDiffGrp.Text = "Différence de groupage";
             this.mnDiffGrp.Click += new System.EventHandler(this.mnDiffGrp_Click);
             // 
-            // mnErrFatc
+            // mnErrFact
             // 
-            this.mnErrFatc.Index = 3;
-            this.mnErrFatc.Text = "Erreur sur factures";
-            this.mnErrFatc.Click += new System.EventHandler(this.mnErrFatc_Click);
+            this.mnErrFact.Index = 3;
+            this.mnErrFact.Text = "Erreur sur factures";
+            this.mnErrFact.Click += new System.EventHandler(this.mnErrFact_Click);
             // 
             // mnErrCouplage
             // 
@@ -228,19 +228,19 @@ namespace Traitement
             this.mnPeriode.Text = "Période de traitement";
             this.mnPeriode.Click += new System.EventHandler(this.mnPeriode_Click);
             // 
-            // menuItem1
+            // mnAide
             // 
-            this.menuItem1.Index = 2;
-            this.menuItem1.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
-            this.menuItem2,
+            this.mnAide.Index = 2;
+            this.mnAide.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
+            this.mnApropos,
             this.mnManuel});
-            this.menuItem1.Text = "Aide";
+            this.mnAide.Text = "Aide";
             // 
-            // menuItem2
+            // mnApropos
             // 
-            this.menuItem2.Index = 0;
-            this.menuItem2.Text = "A propos";
-            this.menuItem2.Click += new System.EventHandler(this.menuItem2_Click);
+            this.mnApropos.Index = 0;
+            this.mnApropos.Text = "A propos";
+            this.mnApropos.Click += new System.EventHandler(this.mnApropos_Click);
             // 
             // mnManuel
             // 
@@ -538,7 +538,7 @@ namespace Traitement
 
         private void btExp_Click(object sender, System.EventArgs e)
         {
-			ETAPESTT.EtapTrait ooEtapes  = new ETAPESTT.EtapTrait();
+			ETAPESTT.EtapTrait oEtapes  = new ETAPESTT.EtapTrait();
 			Export.Explorateur oExplo    = new Traitement.Export.Explorateur();
 			string sAction;
 			string sNomDir;
@@ -546,7 +546,7 @@ namespace Traitement
 			if (bLancementVal)
 			{
 				sbEtape.Text = "Vérification de l'intégrité du fichier export ...";
-				if (ooEtapes.VerifExport())
+				if (oEtapes.VerifExport())
 				{
 					sbEtape.Text = "Vérification de l'intégrité réussie..";
 					// The DialogResult name is compared as text. Results other than OK and Cancel
@@ -556,19 +556,19 @@ namespace Traitement
 					{
 						sNomDir = (oExplo.sGetChemin() + @"\");
 						sNomDir = sNomDir.Substring(0, sNomDir.LastIndexOf(@"\"));
-						if (ooEtapes.isThePathCorrect(sNomDir))
+						if (oEtapes.isThePathCorrect(sNomDir))
 						{
 							// The question is asked only if an export file is already there.
 							// Answering No leaves without copying.
-							if (ooEtapes.ExistExp(sNomDir) &&
+							if (oEtapes.ExistExp(sNomDir) &&
 								MessageBox.Show("Vous avez déjà un fichier d'export dans ce répertoire, voulez-vous le remplacer ?", "Export", MessageBoxButtons.YesNo,MessageBoxIcon.Question) == DialogResult.No)
 							{
 								return;
 							}
-							if (ooEtapes.CopieFicExp(sNomDir))
+							if (oEtapes.CopieFicExp(sNomDir))
 							{
 								MessageBox.Show("L'export a réussi et le fichier ANO-RSA-RSFA a été enregistré sous le nom "
-									+ ooEtapes.RecupNomFicTt().ToString() + " dans " + sNomDir, "Export", MessageBoxButtons.OK, MessageBoxIcon.Information);
+									+ oEtapes.RecupNomFicTt().ToString() + " dans " + sNomDir, "Export", MessageBoxButtons.OK, MessageBoxIcon.Information);
 							}
 						}
 						return;
@@ -600,11 +600,9 @@ namespace Traitement
 		[STAThread]
 		static void Main() 
 		{
-			string lstrAppMutex;
 			bool bIsNewInstance;
-			lstrAppMutex = "UNE CHAINE QUELCONQUE ET UNIQUE D'AGRAF";
 
-			System.Threading.Mutex mutex = new System.Threading.Mutex(true,lstrAppMutex, out bIsNewInstance);
+			System.Threading.Mutex mutex = new System.Threading.Mutex(true,"UNE CHAINE QUELCONQUE ET UNIQUE D'AGRAF", out bIsNewInstance);
 			
 			if (bIsNewInstance) 
 			{
@@ -623,7 +621,7 @@ namespace Traitement
             LogClick("LogGenrsap");
 		}
 		
-		private void mnErrFatc_Click(object sender, System.EventArgs e)
+		private void mnErrFact_Click(object sender, System.EventArgs e)
 		{
             LogClick("FicFactErr");
 		}
@@ -657,10 +655,10 @@ namespace Traitement
 
 		private void frTraitement_Load(object sender, System.EventArgs e)
 		{
-			ETAPESTT.EtapTrait ooEtapes = new ETAPESTT.EtapTrait();
+			ETAPESTT.EtapTrait oEtapes = new ETAPESTT.EtapTrait();
 			ETAPESTT.TraitUM oTraitUM   = new ETAPESTT.TraitUM();
 
-            if (!ooEtapes.VerifConfig())
+            if (!oEtapes.VerifConfig())
             {
                 Application.Exit();
                 return;
@@ -668,10 +666,10 @@ namespace Traitement
 
             oTraitUM.AjoutConfigFmt();
 
-			this.Text = ooEtapes.RecupParam();
+			this.Text = oEtapes.RecupParam();
 		}
 
-		private void menuItem2_Click(object sender, System.EventArgs e)
+		private void mnApropos_Click(object sender, System.EventArgs e)
 		{
 			Apropos.Apropos frmApropos = new Apropos.Apropos();
 			frmApropos.ShowDialog(this);
@@ -742,12 +740,11 @@ namespace Traitement
 			int iNbEnreg;
 			int iNbOk;
 			int iNbEr;
-			long lRec = 0;
+			long lCptDefauts = 0;
 			string sFicEnt        = "";
-			string sFicEntUmSS    = "";
+			string sFicSsEnTete    = "";
 			bool bTrtImp          = true;
 			string sFicImp;
-			string sFicImpUmSS    = "";
 
             //Interro sur la période
             while (oEtapes.RechParamPeriode() == false)
@@ -768,7 +765,7 @@ namespace Traitement
 					sbEtape.Text = "Analyse du fichier d'entrée...";
 					// Returns -1 on failure, which is tested below. sFicEnt receives the name of
 					// the copy that later steps work on.
-					lRec = oEtapes.CreaFicEpur(ztPathRss.Text, out sFicEnt, "RSS");
+					lCptDefauts = oEtapes.CreaFicEpur(ztPathRss.Text, out sFicEnt, "RSS");
 					FileInfo myInfoEnt = new FileInfo(sFicEnt);
 
 					//Traitement RSS - Vérification de la structure et les séparateurs
@@ -776,18 +773,18 @@ namespace Traitement
 					// The header is read from sFicEnt here and passed to CreaFicDefEntete below,
 					// together with the transformed file.
 					sEnTete = oEtapes.RechEnTete(sFicEnt);
-					sFicEntUmSS = oEtapes.CreaFicSsEnTete(sFicEnt);
+					sFicSsEnTete = oEtapes.CreaFicSsEnTete(sFicEnt);
 
 					myOutils.bInitialiseTransformations(oTraitUM.sDirFmt + @"\RSS.fmt");
 					// The output name rss.rtt0.txt must match the name given to CreaFicDefEntete
 					// below. The count outputs are not used.
-					myOutils.bTransformeFichier(sFicEntUmSS, myInfoEnt.DirectoryName + @"\" + "rss.rtt0.txt", out iNbG, out iNbOk, out iNbEnreg, out iNbEr);
-					File.Delete(sFicEntUmSS);
+					myOutils.bTransformeFichier(sFicSsEnTete, myInfoEnt.DirectoryName + @"\" + "rss.rtt0.txt", out iNbG, out iNbOk, out iNbEnreg, out iNbEr);
+					File.Delete(sFicSsEnTete);
 					// Overwrites any Log.txt already in the application folder.
 					File.Copy(oEtapes.sDirLog + @"\Log.txt", oEtapes.sAppPath + @"\Log.txt", true);
 
 					//Si c'est ok, on fait le retraitement, si c'est pas ok, on ne fait rien
-					if (File.Exists(sFicEnt) && lRec != -1)
+					if (File.Exists(sFicEnt) && lCptDefauts != -1)
 					{
 						oEtapes.RechParamFiness(sFicEnt);
 						sFicAny2Ansi = oEtapes.CreaFicDefEntete(myInfoEnt.DirectoryName, "rss.rtt0.txt", sEnTete);
@@ -806,17 +803,16 @@ namespace Traitement
 							// Cleared first, so a failed import does not offer the log of an
 							// earlier one.
 							bImportValLog = false;
-							lRec = oEtapes.CreaFicEpur(tbFicUmImport.Text, out sFicImp, "UM");
+							lCptDefauts = oEtapes.CreaFicEpur(tbFicUmImport.Text, out sFicImp, "UM");
 							oTraitUM.InitLogImportUm(oEtapes.sDirLog, oEtapes.NomFicTt());
 
 							//Tester la structure du fichier modifiable des U.M.
-							if (File.Exists(tbFicUmImport.Text) && lRec != -1)
+							if (File.Exists(tbFicUmImport.Text) && lCptDefauts != -1)
 							{
-								sFicImpUmSS = sFicImp;
 								// The import file goes in the second argument. The call below
 								// passes the RSS-derived file in the first. A failure here shows
 								// no message of its own.
-								if (oTraitUM.TraitUmFic2Tab("", sFicImpUmSS))
+								if (oTraitUM.TraitUmFic2Tab("", sFicImp))
 								{
 									if (oTraitUM.TraitImportUm(oEtapes.sDirLog, oEtapes.NomFicTt()))
 									{
@@ -1040,7 +1036,6 @@ namespace Traitement
 		private void btExpEpop_Click(object sender, System.EventArgs e)
 		{
 			ETAPESTT.EtapTrait oEtapes = new ETAPESTT.EtapTrait();
-			string sPathApp            = this.sPathApp;
 			Ini.IniFile myini          = new Ini.IniFile(sPathApp + @"\inimagic.ini");
             Export.Explorateur oExplo = new Traitement.Export.Explorateur();
 			oExplo.Text = "Emplacement du logiciel e-POP";

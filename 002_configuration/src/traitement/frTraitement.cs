@@ -39,13 +39,13 @@ namespace traitement
 		private System.ComponentModel.Container components = null;
 
 		private Button btExp;
-		private MenuItem menuItem1;
-		private MenuItem menuItem2;
+		private MenuItem mnAide;
+		private MenuItem mnApropos;
 		private TextBox ztPathFact;
 		private Button btPathFact;
 		private Label lbPathFact;
 		private MenuItem mnCRGenrsap;
-		private MenuItem mnErrFatc;
+		private MenuItem mnErrFact;
 		private MenuItem mnErrCouplage;
 		private MenuItem mnParam;
 		private MenuItem mnPeriode;
@@ -185,13 +185,13 @@ namespace traitement
 			this.mniDblSej = new System.Windows.Forms.MenuItem();
 			this.mnDiffGrp = new System.Windows.Forms.MenuItem();
 			this.mnContFact = new System.Windows.Forms.MenuItem();
-			this.mnErrFatc = new System.Windows.Forms.MenuItem();
+			this.mnErrFact = new System.Windows.Forms.MenuItem();
 			this.mnErrCouplage = new System.Windows.Forms.MenuItem();
 			this.mniValo = new System.Windows.Forms.MenuItem();
 			this.mnParam = new System.Windows.Forms.MenuItem();
 			this.mnPeriode = new System.Windows.Forms.MenuItem();
-			this.menuItem1 = new System.Windows.Forms.MenuItem();
-			this.menuItem2 = new System.Windows.Forms.MenuItem();
+			this.mnAide = new System.Windows.Forms.MenuItem();
+			this.mnApropos = new System.Windows.Forms.MenuItem();
 			this.mnManuel = new System.Windows.Forms.MenuItem();
 			this.ztPathRss = new System.Windows.Forms.TextBox();
 			this.ztPathFact = new System.Windows.Forms.TextBox();
@@ -230,7 +230,7 @@ namespace traitement
 			this.mnNouvTrait.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
             this.mnVisu,
             this.mnParam,
-            this.menuItem1});
+            this.mnAide});
 			// 
 			// mnVisu
 			// 
@@ -240,7 +240,7 @@ namespace traitement
             this.mniDblSej,
             this.mnDiffGrp,
             this.mnContFact,
-            this.mnErrFatc,
+            this.mnErrFact,
             this.mnErrCouplage,
             this.mniValo});
 			this.mnVisu.Text = "Visualisation";
@@ -269,11 +269,11 @@ namespace traitement
 			this.mnContFact.Text = "Erreurs des contrôles sur factures";
 			this.mnContFact.Click += new System.EventHandler(this.mnContFact_Click);
 			// 
-			// mnErrFatc
+			// mnErrFact
 			// 
-			this.mnErrFatc.Index = 4;
-			this.mnErrFatc.Text = "Erreur sur factures";
-			this.mnErrFatc.Click += new System.EventHandler(this.mnErrFatc_Click);
+			this.mnErrFact.Index = 4;
+			this.mnErrFact.Text = "Erreur sur factures";
+			this.mnErrFact.Click += new System.EventHandler(this.mnErrFact_Click);
 			// 
 			// mnErrCouplage
 			// 
@@ -300,19 +300,19 @@ namespace traitement
 			this.mnPeriode.Text = "Période de traitement";
 			this.mnPeriode.Click += new System.EventHandler(this.mnPeriode_Click);
 			// 
-			// menuItem1
+			// mnAide
 			// 
-			this.menuItem1.Index = 2;
-			this.menuItem1.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
-            this.menuItem2,
+			this.mnAide.Index = 2;
+			this.mnAide.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
+            this.mnApropos,
             this.mnManuel});
-            this.menuItem1.Text = "Aide";
+            this.mnAide.Text = "Aide";
 			// 
-			// menuItem2
+			// mnApropos
 			// 
-			this.menuItem2.Index = 0;
-			this.menuItem2.Text = "A propos";
-			this.menuItem2.Click += new System.EventHandler(this.menuItem2_Click);
+			this.mnApropos.Index = 0;
+			this.mnApropos.Text = "A propos";
+			this.mnApropos.Click += new System.EventHandler(this.mnApropos_Click);
 			// 
 			// mnManuel
 			// 
@@ -596,7 +596,7 @@ namespace traitement
 			oFileDlg.Filter = "All Files (*.*)|*.*";
 			if (oFileDlg.ShowDialog() == DialogResult.OK)
 			{
-				return oFileDlg.FileName.ToString();
+				return oFileDlg.FileName;
 			}
 			else
 			{
@@ -723,11 +723,9 @@ namespace traitement
 		{
 			// On fait une vérification, quant au lancement d'une instance donnée
 			bool CreationInstance;
-			string UneChaine;
-			UneChaine = "UNE CHAINE QUELCONQUE ET UNIQUE D'AGRAF";
 			// The named mutex allows only one running instance per session. It is released only
 			// after Application.Run returns, that is, once the main form has closed.
-			Mutex Instance = new Mutex(true, UneChaine, out CreationInstance);
+			Mutex Instance = new Mutex(true, "UNE CHAINE QUELCONQUE ET UNIQUE D'AGRAF", out CreationInstance);
 
 			// Si une manipulation appartenant à la même instance de 
 			// l'application existe encore on continue, sinon c'est fini
@@ -747,7 +745,7 @@ namespace traitement
 			LogClick("LogGeneral");
 		}
 
-		private void mnErrFatc_Click(object sender, System.EventArgs e)
+		private void mnErrFact_Click(object sender, System.EventArgs e)
 		{
 			LogClick("FicFactErr");
 		}
@@ -797,7 +795,7 @@ namespace traitement
 			}
 		}
 
-		private void menuItem2_Click(object sender, System.EventArgs e)
+		private void mnApropos_Click(object sender, System.EventArgs e)
 		{
 			configuration.Apropos oApp = new configuration.Apropos();
 			try
@@ -865,8 +863,8 @@ namespace traitement
 
 		public void ChangeParam(string sParam, string sValeur)
 		{
-			Ini.IniFile IniLue = new Ini.IniFile(this.OCnfTt.sFicIni);
-			IniLue.IniWriteValue("Param", sParam, sValeur);
+			Ini.IniFile IniEcrit = new Ini.IniFile(this.OCnfTt.sFicIni);
+			IniEcrit.IniWriteValue("Param", sParam, sValeur);
 		}
 
 		private void btTraitChoixUm_Click(object sender, System.EventArgs e)
@@ -876,10 +874,9 @@ namespace traitement
 
 			string sDirApp = this.OCnfTt.sDirApp;
 			string sFicUmImport;
-			string sFicUmImportAny2Ansi = "";
 			string sFicRssRet;
 			bool bTraitUmImport = true;
-			long iTailleFic = 0;
+			long lCptDefauts = 0;
 			sEnTete = string.Empty;
 
 			//LANCEMENT DE L'INTERFABCE dE CHOIX UM  OU raf
@@ -937,9 +934,9 @@ namespace traitement
 						// CreaFicEpur returns -1 on failure and hands back the converted file
 						// through sFicRssRet. The header is read and stripped from the original
 						// file before this conversion.
-						iTailleFic = oEtap.CreaFicEpur(sFicSsEnTete, out sFicRssRet, "RSS");
+						lCptDefauts = oEtap.CreaFicEpur(sFicSsEnTete, out sFicRssRet, "RSS");
 						oEtap.sEntete = sEnTete;
-						if (File.Exists(sFicRssRet) && iTailleFic != -1)
+						if (File.Exists(sFicRssRet) && lCptDefauts != -1)
 						{
 							//ON conserve les infos de FINESS / ANNEE / PERIODE de AM2010 
 							oEtap.RechParamFiness(sFicRssRet);
@@ -960,12 +957,11 @@ namespace traitement
 								sbEtape.Text = "Importation des unités médicales ...";
 								this.bImportValLog = false;
 								oTrUm.sFicUmEnt = this.sFicUMEnt;
-								iTailleFic = oEtap.CreaFicEpur(this.sFicUMEnt, out sFicUmImport, "UM");
+								lCptDefauts = oEtap.CreaFicEpur(this.sFicUMEnt, out sFicUmImport, "UM");
 								oTrUm.InitLogImportUm(OCnfTt.sDirLog, NomFicTt());
-								if (File.Exists(this.sFicUMEnt) && iTailleFic != -1)
+								if (File.Exists(this.sFicUMEnt) && lCptDefauts != -1)
 								{
-									sFicUmImportAny2Ansi = sFicUmImport;
-									if (oTrUm.TraitUmFic2Tab(string.Empty, sFicUmImportAny2Ansi))
+									if (oTrUm.TraitUmFic2Tab(string.Empty, sFicUmImport))
 									{
 										if (oTrUm.TraitImportUm(OCnfTt.sDirLog, NomFicTt()))
 										{
@@ -1062,11 +1058,11 @@ namespace traitement
 
 		private void btLanct_Click(object sender, System.EventArgs e)
 		{
-			bool bTraitementRSF = this.VerifFicInterface(this.ztPathRss.Text, this.ztPathFact.Text);
+			bool bFicRenseignes = this.VerifFicInterface(this.ztPathRss.Text, this.ztPathFact.Text);
 
 			try
 			{
-				if (!bTraitementRSF)
+				if (!bFicRenseignes)
 				{
 					sbEtape.Text = "Etapes de progression";
 				}
@@ -1077,11 +1073,11 @@ namespace traitement
 					// files cannot be changed between step 1 and launch.
 					if (this.bValidUm && this.OTtUmCur.VerifSignFicUm())
 					{
-						string[] sFinessEtab = this.NomFicTt().Split('.');
+						string[] sAnalyseNomFic = this.NomFicTt().Split('.');
 						this.OEtapTt.OTraitCur = this.OTtUmCur;
-						this.OEtapTt.sFINESS = sFinessEtab[0];
-						this.OEtapTt.sANNEE = sFinessEtab[1];
-						this.OEtapTt.sPERIODE = sFinessEtab[2];
+						this.OEtapTt.sFINESS = sAnalyseNomFic[0];
+						this.OEtapTt.sANNEE = sAnalyseNomFic[1];
+						this.OEtapTt.sPERIODE = sAnalyseNomFic[2];
 						this.OEtapTt.sSgnAPP = this.sSignature;
 						this.OEtapTt.MajParam();
 						this.OEtapTt.Initialise();
@@ -1192,7 +1188,7 @@ namespace traitement
 			oFileDlg.Filter = "All files (*.*)|*.*";
 			if (oFileDlg.ShowDialog() == DialogResult.OK)
 			{
-				sFicIn = oFileDlg.FileName.ToString();
+				sFicIn = oFileDlg.FileName;
 			}
 			if (sFicIn != "")
 			{
@@ -1278,14 +1274,14 @@ namespace traitement
 				sPeriode = string.Empty;
 			}
 			string sAnnee = this.OGstTt.RenvoiVariableIni("Annee");
-			string sFfnTitle = this.OCnfTt.RenvoiNomLogiciel() + " " + this.OCnfTt.RenvoiVersionLogiciel();
+			string sTitre = this.OCnfTt.RenvoiNomLogiciel() + " " + this.OCnfTt.RenvoiVersionLogiciel();
 			// The FINESS, period and year are appended to the title only when all three are
 			// non-empty, for example "name version  [F]  [P]  [A]".
 			if (sFiness != "" && sPeriode != "" && sAnnee != "")
 			{
-				sFfnTitle += "  [" + sFiness + "]  [" + sPeriode + "]  [" + sAnnee + "]";
+				sTitre += "  [" + sFiness + "]  [" + sPeriode + "]  [" + sAnnee + "]";
 			}
-			return sFfnTitle;
+			return sTitre;
 		}
 		private bool RechParamPeriode()
 		{
