@@ -164,7 +164,7 @@ namespace QUATEVIA.API.PP.Commun.Utils
                 zip.FileName = ZipFileName;
                 zip.OpenArchive(System.IO.FileMode.Create);
 
-                zip.CompressionLevel = zip.CompressionLevel = (ComponentAce.Compression.Archiver.CompressionLevel)NiveaudeCompression;
+                zip.CompressionLevel = (ComponentAce.Compression.Archiver.CompressionLevel)NiveaudeCompression;
                 zip.BaseDir = FolderToZip;
 
                 zip.Zip64Mode = Zip64Mode.Enabled;
@@ -215,8 +215,7 @@ namespace QUATEVIA.API.PP.Commun.Utils
                 zip.Options.StorePath = StorePathMode.RelativePath;
                 // GetFiles without a search option returns only the top-level files of
                 // FolderToZip; files in subfolders are not added.
-                string[] files =(System.IO.Directory.GetFiles(FolderToZip));
-                foreach(string file in files)
+                foreach(string file in System.IO.Directory.GetFiles(FolderToZip))
                     zip.AddFiles(file);
             }
             catch (Exception ex)
@@ -255,8 +254,7 @@ namespace QUATEVIA.API.PP.Commun.Utils
                 zip.Options.CreateDirs = true;
                 zip.Options.StorePath = StorePathMode.RelativePath;
                 zip.Password = _password;
-                string[] files = (System.IO.Directory.GetFiles(FolderToZip));
-                foreach (string file in files)
+                foreach (string file in System.IO.Directory.GetFiles(FolderToZip))
                     zip.AddFiles(file);
             }
             catch (Exception ex)
@@ -383,7 +381,7 @@ namespace QUATEVIA.API.PP.Commun.Utils
                 File.Delete(ZipFileName);
 
                 zip.FileName = ZipFileName;
-                zip.CompressionLevel = zip.CompressionLevel = (ComponentAce.Compression.Archiver.CompressionLevel)NiveaudeCompression;
+                zip.CompressionLevel = (ComponentAce.Compression.Archiver.CompressionLevel)NiveaudeCompression;
                 zip.Zip64Mode = Zip64Mode.Enabled;
                 zip.Options.StorePath = StorePathMode.NoPath; // cette option fait que n'importe où est le fichier, il sera zippé sans arboresence de fichier !
                 zip.SpanningMode = SpanningMode.None;

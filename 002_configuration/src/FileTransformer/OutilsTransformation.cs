@@ -173,7 +173,7 @@ namespace FileTransformer
 			// si le répertoire n'existe pas, on le créé
 			if (!Directory.Exists(sRepertoire))
 			{
-				DirectoryInfo dirRepInfos = Directory.CreateDirectory(sRepertoire);
+				Directory.CreateDirectory(sRepertoire);
 			}
 			return true;
 		}
@@ -219,7 +219,7 @@ namespace FileTransformer
 				{
 					// Valid lines hold 8 to 27 characters and are padded to 27, so the 7-character
 					// stay id and the 20-character admission id can always be cut out.
-					tTableauAux.Add(sLigne.PadRight(27, (char)' '));
+					tTableauAux.Add(sLigne.PadRight(27, ' '));
 					iNbOK++;
 				}
 			}
@@ -303,7 +303,7 @@ namespace FileTransformer
 				// Act and diagnosis entries take 8 characters each, starting at offset 118; error
 				// entries follow, 10 characters each. For example, 2 acts and 1 diagnosis give 24
 				// characters, and the errors start at 142.
-				int iPosDiag = (iNbActes * 8) + (iNbDiag * 8) + 118;
+				int iPosErreurs = (iNbActes * 8) + (iNbDiag * 8) + 118;
 
 				sChaineOut = sLigne.Substring(118, (iNbActes * 8) + (iNbDiag * 8));
 				for(int i = 0 ; i < iNbErreurs ; i++)
@@ -311,9 +311,9 @@ namespace FileTransformer
 					sChaineOut = sChaineOut + "        ";
 					// Each 10-character error entry is split into an 8-character code and a
 					// 2-character part, each preceded by 8 spaces, so it becomes 32 characters.
-					sChaineOut = sChaineOut + sLigne.Substring(iPosDiag + (i * 10), 8);
+					sChaineOut = sChaineOut + sLigne.Substring(iPosErreurs + (i * 10), 8);
 					sChaineOut = sChaineOut + "        ";
-					sChaineOut = sChaineOut + sLigne.Substring(iPosDiag + (i * 10) + 8, 2);
+					sChaineOut = sChaineOut + sLigne.Substring(iPosErreurs + (i * 10) + 8, 2);
 				}
 			}
 			catch

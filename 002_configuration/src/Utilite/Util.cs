@@ -187,7 +187,7 @@ namespace Utilite
 				// there is no match or on any error.
 				string[] sTabFiles = Directory.GetFiles(sPath, sPattern);
 				if(sTabFiles.Length > 0)
-					return sTabFiles.GetValue(0).ToString();
+					return sTabFiles[0];
 				else
 					return "";
 			}
