@@ -4,7 +4,7 @@ using System;
 using GestionArchivePop;
 using commun;
 using configuration;
-using QUATEVIAZipLib64 = QUATEVIA.API.PP.Commun.Utils.CalnoNor;
+using QUATEVIA.API.PP.Commun.Utils;
 
 namespace exportation
 {

@@ -6,7 +6,7 @@ using System.Text;
 using commun;
 using configuration;
 using QUATEVIA.API.PP.UTILS;
-using QUATEVIAZipLib64 = QUATEVIA.API.PP.Commun.Utils.CalnoNor;
+using QUATEVIA.API.PP.Commun.Utils;
 
 namespace sauvegarde
 {

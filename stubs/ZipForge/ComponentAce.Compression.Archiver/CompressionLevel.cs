@@ -1,6 +1,6 @@
 // Stand-in (remplaçant) de l'énumération CompressionLevel de la bibliothèque ZipForge (ComponentAce).
-// Ce n'est pas le produit réel : seules les valeurs utilisées par CalnoNor sont fournies.
-// CalnoNor convertit numériquement sa propre énumération : les valeurs 0 à 3 doivent rester alignées.
+// Ce n'est pas le produit réel : seules les valeurs utilisées par QUATEVIAZipLib64 sont fournies.
+// QUATEVIAZipLib64 convertit numériquement sa propre énumération : les valeurs 0 à 3 doivent rester alignées.
 namespace ComponentAce.Compression.Archiver
 {
 	/// <summary>

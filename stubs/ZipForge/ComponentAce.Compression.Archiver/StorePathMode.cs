@@ -1,5 +1,5 @@
 // Stand-in (remplaçant) de l'énumération StorePathMode de la bibliothèque ZipForge (ComponentAce).
-// Ce n'est pas le produit réel : seules les valeurs utilisées par CalnoNor sont fournies.
+// Ce n'est pas le produit réel : seules les valeurs utilisées par QUATEVIAZipLib64 sont fournies.
 namespace ComponentAce.Compression.Archiver
 {
 	/// <summary>

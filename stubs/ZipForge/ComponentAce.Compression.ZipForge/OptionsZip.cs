@@ -1,5 +1,5 @@
 // Stand-in (remplaçant) des options d'archive de la bibliothèque ZipForge (ComponentAce).
-// Ce n'est pas le produit réel : seules les options utilisées par CalnoNor sont fournies.
+// Ce n'est pas le produit réel : seules les options utilisées par QUATEVIAZipLib64 sont fournies.
 using ComponentAce.Compression.Archiver;
 
 namespace ComponentAce.Compression.ZipForge

@@ -1,5 +1,5 @@
 // Stand-in (remplaçant) de la classe ZipForge de la bibliothèque ZipForge (ComponentAce).
-// Ce n'est pas le produit réel : seuls les membres appelés par CalnoNor (QUATEVIAZipLib64) sont fournis,
+// Ce n'est pas le produit réel : seuls les membres appelés par QUATEVIAZipLib64 sont fournis,
 // et le travail sur les archives est confié à ICSharpCode.SharpZipLib (GAC Mono).
 // Fonctionnement :
 //  - OpenArchive(FileMode.Create), ou OpenArchive() sans fichier existant : nouvelle archive vide ;

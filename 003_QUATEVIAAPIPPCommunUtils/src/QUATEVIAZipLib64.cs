@@ -12,7 +12,7 @@ namespace QUATEVIA.API.PP.Commun.Utils
     /// properties first, then call one method; every method opens and disposes its own ZipForge
     /// instance, so nothing is kept open between calls.
     /// </summary>
-    public class CalnoNor
+    public class QUATEVIAZipLib64
     {
         const long DEFAULT_MAX_SIZE = 2147483648;
 
@@ -37,7 +37,7 @@ namespace QUATEVIA.API.PP.Commun.Utils
             Max     = 3
         };
 
-        public CalnoNor()
+        public QUATEVIAZipLib64()
         {
             ZipFileName = string.Empty;
             FolderToZip = string.Empty;
@@ -45,7 +45,7 @@ namespace QUATEVIA.API.PP.Commun.Utils
             // AddFileToZip call; they then produce an archive with no entries.
             LOF  = new ArrayList ();
             OutputFolder = string.Empty;
-            NiveaudeCompression = CalnoNor.CompressionLevel.Normal;
+            NiveaudeCompression = QUATEVIAZipLib64.CompressionLevel.Normal;
         }
 
         /// <summary>
@@ -535,7 +535,7 @@ namespace QUATEVIA.API.PP.Commun.Utils
             {
                 // OutputFolder is required here, although it serves only as BaseDir.
                 if (OutputFolder == string.Empty)
-                    throw new Exception("OutputFolder obligatoire - CalnoNor.IsPasswordValid");
+                    throw new Exception("OutputFolder obligatoire - QUATEVIAZipLib64.IsPasswordValid");
 
                 if (!Directory.Exists(OutputFolder))
                 {
@@ -574,7 +574,7 @@ namespace QUATEVIA.API.PP.Commun.Utils
             try
             {
                 if (OutputFolder == string.Empty)
-                    throw new Exception("OutputFolder obligatoire - CalnoNor.FileCount");
+                    throw new Exception("OutputFolder obligatoire - QUATEVIAZipLib64.FileCount");
 
                 if (!Directory.Exists(OutputFolder))
                 {
