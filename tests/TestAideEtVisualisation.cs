@@ -6,7 +6,7 @@ using tests.Outils;
 namespace tests
 {
 	/// <summary>
-	/// J8 Visualisation avant tout traitement et J9 Aide : A propos, manuel d'utilisation, bouton d'aide.
+	/// Visualisation avant tout traitement et Aide : A propos, manuel d'utilisation, bouton d'aide.
 	/// </summary>
 	[csUnit.TestFixture]
 	public class TestAideEtVisualisation

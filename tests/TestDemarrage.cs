@@ -9,7 +9,7 @@ using tests.Outils;
 namespace tests
 {
 	/// <summary>
-	/// J1 Démarrage et J10 Quitter : la fenêtre principale, la signature de l'installation, les fichiers
+	/// Démarrage et Quitter : la fenêtre principale, la signature de l'installation, les fichiers
 	/// d'entrée passés en argument.
 	/// </summary>
 	[csUnit.TestFixture]

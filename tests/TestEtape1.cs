@@ -10,7 +10,7 @@ using tests.Outils;
 namespace tests
 {
 	/// <summary>
-	/// J4 "1- Gestion des unités médicales" : analyse du RSS, import du fichier d'UM et ses contrôles,
+	/// "1- Gestion des unités médicales" : analyse du RSS, import du fichier d'UM et ses contrôles,
 	/// effectifs par UM, fenêtre de saisie, ium.res.txt et sa signature, réouverture en mode MOD.
 	/// </summary>
 	[csUnit.TestFixture]
@@ -89,8 +89,7 @@ namespace tests
 			traitement.frTraitement OFr = Poste.Ouvre("rss_groupe.txt", null, "rsf_factures.txt");
 			// Sans fichier d'UM ni saisie enregistrée, chaque UM du RSS est proposée en "Autre" au 01/01
 			new BDLib("provider = Microsoft.Jet.OLEDB.4.0;Data Source= " + Installation.NouvConfig().sFicBd).doREQ_ACT("DROP TABLE LISTE_UM");
-			Repondeur ORep = null;
-			ORep = new Repondeur(delegate(Form OForm)
+			Repondeur ORep = new Repondeur(delegate(Form OForm)
 			{
 				if (!(OForm is UtilRecUM.frEnrgt))
 				{

@@ -10,7 +10,7 @@ using tests.Outils;
 namespace tests
 {
 	/// <summary>
-	/// J5 "2- Lancement" : groupage, correspondances et doublons, factures, disquette FOIN et couplage,
+	/// "2- Lancement" : groupage, correspondances et doublons, factures, disquette FOIN et couplage,
 	/// UM définitives, valorisation, rapport général, sauvegarde signée et archive d'export ; les refus.
 	/// </summary>
 	[csUnit.TestFixture]
@@ -182,7 +182,7 @@ namespace tests
 			OConfig OCnf = Installation.NouvConfig();
 			OSauvegarde OSv = new OSauvegarde();
 			OSv.OConfCurr = OCnf;
-			OSv.MajParam("123456789.2008.1");
+			OSv.MajParam(Poste.NomTt);
 			OSv.Initialise();
 			OSv.sSgnCNAM = "CNAM";
 			string sIn = Installation.EcritFichier("sauv_in.txt", new string[] { "entrée" });

@@ -9,7 +9,7 @@ using tests.Outils;
 namespace tests
 {
 	/// <summary>
-	/// J6 Export de l'archive dans un dossier choisi (hors du dossier d'installation) et J7 ajout dans le
+	/// Export de l'archive dans un dossier choisi (hors du dossier d'installation) et ajout dans le
 	/// panier d'e-POP, par les gestionnaires de la fenêtre principale.
 	/// </summary>
 	[csUnit.TestFixture]

@@ -9,7 +9,7 @@ using tests.Outils;
 namespace tests
 {
 	/// <summary>
-	/// J3 Fichiers d'entrée : le FINESS du fichier de RSS groupé, avec ou sans ligne d'en-tête,
+	/// Fichiers d'entrée : le FINESS du fichier de RSS groupé, avec ou sans ligne d'en-tête,
 	/// va dans inimagic.ini et dans le titre.
 	/// </summary>
 	[csUnit.TestFixture]

@@ -7,7 +7,7 @@ using tests.Outils;
 namespace tests
 {
 	/// <summary>
-	/// J2 Paramètres > Période de traitement : années, périodes cumulées selon la périodicité,
+	/// Paramètres > Période de traitement : années, périodes cumulées selon la périodicité,
 	/// enregistrement dans inimagic.ini et refus des périodes 1 et 2 de 2007.
 	/// </summary>
 	[csUnit.TestFixture]

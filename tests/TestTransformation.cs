@@ -6,7 +6,7 @@ using tests.Outils;
 namespace tests
 {
 	/// <summary>
-	/// J11 FileTransformer.OutilsTransformation : transformation d'un fichier à positions fixes par un
+	/// FileTransformer.OutilsTransformation : transformation d'un fichier à positions fixes par un
 	/// format XML, et chargement d'un fichier HOSP-PMSI.
 	/// </summary>
 	[csUnit.TestFixture]
