@@ -157,7 +157,7 @@ namespace UtilPOP
 			{
 				fsEntree.Close();
 			}
-			return bNonAscii ? (Encoding)new UTF8Encoding(false) : Encoding.Default;
+			return bNonAscii ? new UTF8Encoding(false) : Encoding.Default;
 		}
 	}
 }

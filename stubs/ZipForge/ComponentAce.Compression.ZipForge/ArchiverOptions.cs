@@ -7,7 +7,7 @@ namespace ComponentAce.Compression.ZipForge
 	/// <summary>
 	/// Options de ZipForge.Options : chemin enregistré à l'ajout, dossiers recréés à l'extraction.
 	/// </summary>
-	public class OptionsZip
+	public class ArchiverOptions
 	{
 		private StorePathMode eStorePath = StorePathMode.RelativePath;
 		private bool bCreateDirs = true;

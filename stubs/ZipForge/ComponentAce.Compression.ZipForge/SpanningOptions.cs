@@ -5,7 +5,7 @@ namespace ComponentAce.Compression.ZipForge
 	/// <summary>
 	/// Options de ZipForge.SpanningOptions.
 	/// </summary>
-	public class OptionsDecoupage
+	public class SpanningOptions
 	{
 		private bool bAdvancedNaming = false;
 

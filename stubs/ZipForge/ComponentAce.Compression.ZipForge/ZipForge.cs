@@ -31,8 +31,8 @@ namespace ComponentAce.Compression.ZipForge
 		private CompressionLevel eNiveau = CompressionLevel.Normal;
 		private Zip64Mode eZip64 = Zip64Mode.Disabled;
 		private SpanningMode eDecoupage = SpanningMode.None;
-		private OptionsZip OOptions = new OptionsZip();
-		private OptionsDecoupage ODecoupage = new OptionsDecoupage();
+		private ArchiverOptions OOptions = new ArchiverOptions();
+		private SpanningOptions ODecoupage = new SpanningOptions();
 
 		// Etat de l'archive ouverte
 		private bool bOuverte = false;
@@ -99,12 +99,12 @@ namespace ComponentAce.Compression.ZipForge
 			set { eDecoupage = value; }
 		}
 
-		public OptionsZip Options
+		public ArchiverOptions Options
 		{
 			get { return OOptions; }
 		}
 
-		public OptionsDecoupage SpanningOptions
+		public SpanningOptions SpanningOptions
 		{
 			get { return ODecoupage; }
 		}
