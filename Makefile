@@ -19,26 +19,26 @@ native:
 	$(MAKE) -C stubs/native OUT=$(CURDIR)/$(INST)
 
 assemblies: native
-	for p in $(STUBS) 003_QUATEVIAAPIPPCommunUtils/QUATEVIAZipLib64.csproj \
-		002_configuration/agraf.csproj 001_QUATEVIAAPIPPMCOLIBTTFICPAT/QUATEVIA.API.PP.MCO.LIBTTFICPAT.csproj \
-		001_QUATEVIAAPIPPMCOLIBTTFICPATTest/QUATEVIA.API.PP.MCO.LIBTTFICPAT.Test.csproj tests/AgrafTests.csproj; \
+	for p in $(STUBS) QUATEVIA.API.PP.Commun.Utils/QUATEVIAZipLib64.csproj \
+		agraf/agraf.csproj QUATEVIA.API.PP.MCO.LIBTTFICPAT/QUATEVIA.API.PP.MCO.LIBTTFICPAT.csproj \
+		QUATEVIA.API.PP.MCO.LIBTTFICPAT.Test/QUATEVIA.API.PP.MCO.LIBTTFICPAT.Test.csproj tests/AgrafTests.csproj; \
 	do $(XBUILD) $$p || exit 1; done
 
 # Dossier d'installation décrit par OConfig : sys (signature, bd, fmt, ref), tables, doc
 install: assemblies
 	mkdir -p $(INST)/sys/bd $(INST)/sys/fmt $(INST)/sys/ref $(INST)/tables $(INST)/doc
-	cp 002_configuration/install/sys/fmt/* $(INST)/sys/fmt/
-	cp 002_configuration/install/doc/agraf.pdf $(INST)/doc/
+	cp agraf/install/sys/fmt/* $(INST)/sys/fmt/
+	cp agraf/install/doc/agraf.pdf $(INST)/doc/
 	rm -f $(INST)/sys/bd/agraf.mdb*
-	python3 002_configuration/install/sys/bd/creebd.py 002_configuration/install/sys/bd/agraf.sql $(INST)/sys/bd/agraf.mdb
+	python3 agraf/install/sys/bd/creebd.py agraf/install/sys/bd/agraf.sql $(INST)/sys/bd/agraf.mdb
 	cp $(INST)/agraf.exe.config $(INST)/csUnitRunner.exe.config
-	sh 002_configuration/install/signe.sh $(INST)
+	sh agraf/install/signe.sh $(INST)
 
 # Les tests tournent sur une copie neuve de l'installation, dans build/run
 test: install
 	rm -rf $(RUN) && mkdir -p $(RUN)/F:/TRAVAIL/MCO/2007/M9/libttficpat/wks
 	cp -a $(INST) $(RUN)/agraf
-	cp -r 001_QUATEVIAAPIPPMCOLIBTTFICPATTest/tests 001_QUATEVIAAPIPPMCOLIBTTFICPATTest/fmt $(RUN)/F:/TRAVAIL/MCO/2007/M9/libttficpat/
+	cp -r QUATEVIA.API.PP.MCO.LIBTTFICPAT.Test/tests QUATEVIA.API.PP.MCO.LIBTTFICPAT.Test/fmt $(RUN)/F:/TRAVAIL/MCO/2007/M9/libttficpat/
 	cp -r tests/donnees $(RUN)/donnees && cp stubs/disquette/IMAGE '$(RUN)/A:\IMAGE'
 	mkdir -p $(RUN)/ePOP && cp stubs/ePOP/e-POP.exe $(RUN)/ePOP/
 	cd $(RUN) && PATH=$(CURDIR)/stubs/bin:$$PATH sh $(CURDIR)/stubs/bin/avececran \

@@ -5,7 +5,7 @@ using tests.Outils;
 namespace tests
 {
 	/// <summary>
-	/// LIBTTFICPAT : Test1_DMI de la fixture de la partie 001, appelé directement, et la règle des
+	/// LIBTTFICPAT : Test1_DMI de la fixture QUATEVIA.API.PP.MCO.LIBTTFICPAT.Test, appelé directement, et la règle des
 	/// lignes dont le N° administratif est inconnu.
 	/// </summary>
 	[csUnit.TestFixture]

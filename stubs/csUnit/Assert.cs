@@ -1,5 +1,5 @@
 // Stand-in (remplaçant) de csUnit : ce n'est pas le produit csUnit, seulement de quoi compiler et
-// exécuter les tests du projet (partie 001) sous Mono.
+// exécuter les tests du projet (QUATEVIA.API.PP.MCO.LIBTTFICPAT.Test) sous Mono.
 // Assertions : chaque assertion en échec lève une csUnit.AssertException portant le message donné.
 
 using System;

@@ -1,5 +1,5 @@
 // Stand-in (remplaçant) du lanceur de csUnit : ce n'est pas le produit csUnit, seulement un lanceur
-// en mode console pour les tests du projet (partie 001) sous Mono.
+// en mode console pour les tests du projet (QUATEVIA.API.PP.MCO.LIBTTFICPAT.Test) sous Mono.
 // Usage : mono csUnitRunner.exe a.dll [b.dll ...] [--run Fixture.Methode ...]
 // Charge chaque assemblage de tests ; pour chaque classe publique [TestFixture], crée une instance et
 // exécute chaque méthode publique [Test] non marquée [Ignore], dans l'ordre de déclaration, entre la

@@ -9,7 +9,7 @@ namespace tests.Outils
 	/// <summary>
 	/// Accès des tests à l'installation : le lanceur csUnit tourne dans une copie neuve du dossier
 	/// d'installation (build/run/agraf), le dossier courant (build/run) tient les données de test,
-	/// la disquette "A:\IMAGE" et les dossiers "F:" de la fixture de la partie 001.
+	/// la disquette "A:\IMAGE" et les dossiers "F:" de la fixture QUATEVIA.API.PP.MCO.LIBTTFICPAT.Test.
 	/// </summary>
 	public class Installation
 	{
