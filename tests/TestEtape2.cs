@@ -33,6 +33,8 @@ namespace tests
 		{
 			traitement.frTraitement OFr = Poste.Ouvre("rss_groupe.txt", "um_info.txt", "rsf_factures.txt");
 			OConfig OCnf = Installation.NouvConfig();
+			// Un fichier laissé par le traitement d'un autre établissement
+			File.WriteAllText(OCnf.sDirSauvOut + "/987654321.2008.1.rsa", "");
 			Poste.Etape1(OFr);
 			File.WriteAllText(OCnf.sDirSauv + "/ancien.rsa", "");
 			Repondeur ORep = Poste.Etape2(OFr);
@@ -62,7 +64,8 @@ namespace tests
 			{
 				csUnit.Assert.True(sNoms.IndexOf(Poste.NomTt + sExt) >= 0, sExt + " dans " + sNoms);
 			}
-			csUnit.Assert.True(File.Exists(OCnf.sDirSauv + "/" + Poste.NomTt + ".zip"), "sauvegarde");
+			csUnit.Assert.True(sNoms.IndexOf("987654321.") < 0, "autre traitement hors de l'export : " + sNoms);
+			csUnit.Assert.True(Noms(OCnf.sDirSauv + "/" + Poste.NomTt + ".zip").IndexOf("987654321.") < 0, "autre traitement hors de la sauvegarde");
 
 			// RSA et chaînage des séjours facturés (1003 n'a pas de facture), TRA renuméroté à largeurs fixes
 			csUnit.Assert.Equals(3, Poste.Lignes(OCnf.sDirSauvOut + "/" + Poste.NomTt + ".rsa").Length, "RSA transmis");

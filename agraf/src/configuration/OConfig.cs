@@ -288,9 +288,12 @@ namespace configuration
 		public void RefreshDossiers()
 		{
 			// Only files matching the pattern in the folder itself are deleted. Subfolders stay.
-			// Reading the properties also recreates any missing folder.
+			// Reading the properties also recreates any missing folder. Called only when a new
+			// treatment starts, so sauvin and sauvout then hold only that treatment's files.
 			SupprDir(this.sDirLog,"*.*");
 			SupprDir(this.sDirExp,"*.*");
+			SupprDir(this.sDirSauvIn,"*.*");
+			SupprDir(this.sDirSauvOut,"*.*");
 		}
 		
 		/// <summary>
@@ -299,7 +302,7 @@ namespace configuration
 		public void DeleteDossiers()
 		{
 			// sDirWks is cleared without recursion, so its ctl and mnf subfolders survive and are
-			// emptied separately. The sauvin and sauvout subfolders are not emptied.
+			// emptied separately. The sauvin and sauvout subfolders are emptied by RefreshDossiers.
 			SupprDir(this.sDirCtl,"*.*");
 			SupprDir(this.sDirWks,"*.*");
 			SupprDir(this.sDirMnf,"*.*");
