@@ -31,7 +31,26 @@ namespace tests
 		{
 			traitement.frTraitement OFr = Poste.Ouvre("rss_groupe.txt", "um_info.txt", "rsf_factures.txt");
 			OConfig OCnf = Installation.NouvConfig();
-			Repondeur ORep = Poste.Etape1(OFr);
+			// La fenêtre de saisie de la première passe est libérée par l'étape 1 elle-même, avant que le
+			// Repondeur libère les fenêtres qu'il a vues (sous Mono, laissée au ramasse-miettes, elle plante)
+			Form OFrEnrgt = null;
+			Repondeur ORep = new Repondeur(delegate(Form OForm)
+			{
+				if (OForm is UtilRecUM.frEnrgt)
+				{
+					OFrEnrgt = OForm;
+				}
+				return Poste.ValideSaisieUm(OForm);
+			});
+			try
+			{
+				Prive.Clic(OFr, "btTraitChoixUm_Click");
+				csUnit.Assert.True(OFrEnrgt != null && OFrEnrgt.IsDisposed, "fenêtre de saisie des UM libérée");
+			}
+			finally
+			{
+				ORep.Dispose();
+			}
 			csUnit.Assert.True((bool)Prive.Champ(OFr, "bValidUm"), "étape 1 validée : " + String.Join(" | ", (string[])ORep.Messages.ToArray(typeof(string))));
 
 			// Rapport d'import : une ligne par rejet, codes 1 à 4, et la ligne de longueur fausse (9)

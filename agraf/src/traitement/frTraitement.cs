@@ -1008,6 +1008,7 @@ namespace traitement
 								// form. The working objects are kept even when the user cancels,
 								// but bValidUm then stays false.
 								this.bValidUm = oFrEnrgt.bResEnrgt;
+								oFrEnrgt.Dispose();
 								this.OEtapTt = oEtap;
 								this.OTtUmCur = oTrUm;
 								sbEtape.Text = "Traitement des unités médicales terminée...";
